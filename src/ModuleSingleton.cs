@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ModuleSingleton : MonoBehaviour
+{
+	// Use this for initialization
+	void Start () {
+	    DontDestroyOnLoad(this);
+	}
+}
