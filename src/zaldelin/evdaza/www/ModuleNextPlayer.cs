@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using zaldelin.cn.www;
 
 namespace zaldelin.evdaza.www
 {

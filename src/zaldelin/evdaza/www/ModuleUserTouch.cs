@@ -1,5 +1,4 @@
 using UnityEngine;
-using zaldelin.cn.www;
 
 namespace zaldelin.evdaza.www
 {

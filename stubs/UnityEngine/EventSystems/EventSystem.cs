@@ -1,0 +1,34 @@
+// Stand-in for UnityEngine.EventSystems: the pointer handler interfaces, PointerEventData, and
+// EventSystem.current, whose IsPointerOverGameObject is true in a frame whose pointer went to a UI
+// object (the host marks it).
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+    public class BaseEventData { }
+
+    public class PointerEventData : BaseEventData
+    {
+        public Vector2 position { get; set; }
+        public GameObject pointerPress { get; set; }
+    }
+
+    public class EventSystem
+    {
+        internal bool mPointerOverUi;
+
+        public static EventSystem current { get; } = new EventSystem();
+
+        public bool IsPointerOverGameObject() => mPointerOverUi;
+
+        /// <summary>The host marks a frame whose pointer went to a UI object.</summary>
+        public void HostPointerOverUi() => mPointerOverUi = true;
+    }
+}
