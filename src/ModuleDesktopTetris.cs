@@ -32,6 +32,8 @@ public class ModuleDesktopTetris : MonoBehaviour
 
         //初始化玩家1
         InfoPlayerTetris player = null;
+        // The game data outlives the scene, so the players of an earlier visit are dropped.
+        game.Players.Clear();
 
         //初始化游戏数据则有玩家1
         GameObject objNode = new GameObject();
