@@ -5,6 +5,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using zaldelin.evdaza.www;
 
 namespace Example
 {
@@ -13,6 +14,8 @@ namespace Example
         /// <summary>Registers every scene's builder under its name.</summary>
         public static void Register()
         {
+            PlayerLoop.RegisterScene("Loading", Loading);
+            PlayerLoop.RegisterScene("Menu", Menu);
             PlayerLoop.RegisterScene("Tetris", Tetris);
         }
 
@@ -23,6 +26,25 @@ namespace Example
             GameObject service = new GameObject("ServiceMessage");
             service.AddComponent<ServiceMessage>();
             service.AddComponent<ModuleSingleton>();
+            new GameObject("Loom", typeof(Loom), typeof(ModuleSingleton));
+            new GameObject("SceneLoader", typeof(ModuleSceneLoader), typeof(ModuleSingleton));
+
+            GameObject messages = new GameObject("Messages", typeof(RectTransform), typeof(ModuleSingleton), typeof(UiMessageBoxExit));
+            UiMessageBox box = Ui("MessageBox", messages.transform, 0, 0, 400, 200).AddComponent<UiMessageBox>();
+            box.mContent = Label("MessageText", box.transform, 0, 40);
+            box.mButton1 = MakeButton("Yes", box.transform, -80, -60, null);
+            box.mButton2 = MakeButton("No", box.transform, 80, -60, null);
+            UiMessageTip tip = Ui("Tip", messages.transform, 0, -200).AddComponent<UiMessageTip>();
+            tip.mText = Label("TipText", tip.transform, 0, 0);
+        }
+
+        /// <summary>A button that goes back to Menu through ModuleJumpScene, which remembers this scene.</summary>
+        public static void MenuButton(Transform canvas)
+        {
+            Button button = MakeButton("Menu", canvas, 350, 210, null);
+            ModuleJumpScene jump = button.gameObject.AddComponent<ModuleJumpScene>();
+            jump.mSceneName = "Menu";
+            button.onClick.AddListener(jump.OnClick);
         }
 
         public static GameObject Node(string name, Transform parent, float x = 0, float y = 0)

@@ -17,6 +17,7 @@ namespace Example
             control.mNumber = 0;
 
             Transform canvas = Canvas();
+            MenuButton(canvas);
             TouchJoystick joystick = Ui("Joystick", canvas, -300, -150, 200, 200).AddComponent<TouchJoystick>();
             GameObject stick = Ui("Stick", joystick.transform, 0, 0, 100, 100);
             ScrollCircle circle = stick.AddComponent<ScrollCircle>();

@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Example;
 using UnityEngine;
 using Xunit;
 
@@ -23,12 +26,46 @@ namespace Tests
             };
         }
 
-        public static void Reset()
+        /// <summary>A new engine, the default platform and an empty persistent folder.</summary>
+        public static void Reset(string platform = null)
+        {
+            PlayerLoop.Reset();
+            lock (Log)
+                Log.Clear();
+            Environment.SetEnvironmentVariable("UNITY_PLATFORM", platform);
+            string persistent = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", persistent);
+        }
+
+        /// <summary>A new engine that keeps the persistent folder, as a second start of the game.</summary>
+        public static void Restart()
         {
             PlayerLoop.Reset();
             lock (Log)
                 Log.Clear();
         }
+
+        /// <summary>Runs the runner's frames until the condition holds, for at most that game time.</summary>
+        public static bool Until(Func<bool> condition, float seconds)
+        {
+            for (float waited = 0; waited < seconds; waited += PlayerLoop.FrameTime)
+            {
+                if (condition())
+                    return true;
+                Runner.Wait(PlayerLoop.FrameTime);
+            }
+            return condition();
+        }
+
+        public static string ActiveScene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+
+        /// <summary>The version host over stubs/www, or over another folder.</summary>
+        public static GameServer.VersionHost VersionHost(string root = null)
+        {
+            return new GameServer.VersionHost(root ?? Www, System.Net.IPAddress.Loopback, 80);
+        }
+
+        public static string Www => Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/www"));
 
         public static bool Logged(string part)
         {

@@ -91,13 +91,15 @@ namespace UnityEngine
         /// <summary>Loads a scene now, as the player does with its first scene.</summary>
         public static void LoadSceneNow(string name)
         {
+            Action builder;
+            if (!sScenes.TryGetValue(name, out builder))
+            {
+                Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
+                return;
+            }
             UnloadScene();
             sActiveScene = name;
-            Action builder;
-            if (sScenes.TryGetValue(name, out builder))
-                Build(builder);
-            else
-                Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
+            Build(builder);
         }
 
         /// <summary>Makes the object a prefab asset under that Resources path: it never wakes and

@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Example;
+using SimpleJson;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using zaldelin.evdaza.www;
+
+namespace Tests
+{
+    /// <summary>
+    /// Loading (hot update, encrypted scene bundles) and Menu (scene jumps, exit box), then the
+    /// rules they rest on.
+    /// </summary>
+    public class LoadingTests
+    {
+        static readonly string[] sFiles = { "public_asset", "menu_asset", "menu", "tetris_asset", "tetris", "tank_asset", "tank", "landmine_asset", "landmine", "poker_asset", "poker" };
+
+        static void LoadToMenu()
+        {
+            World.Reset("WindowsPlayer");
+            Runner.Start("Loading");
+            Assert.True(World.Until(() => "Menu" == World.ActiveScene, 30));
+        }
+
+        [Fact]
+        public void LoadingDownloadsEveryFileOpensMenuAndLaterSkipsUnchangedFiles()
+        {
+            using (World.VersionHost())
+            {
+                World.Reset("WindowsPlayer");
+                Runner.Start("Loading");
+                float bar = 0;
+                HashSet<string> contents = new HashSet<string>();
+                World.Until(() =>
+                {
+                    GameObject slider = GameObject.Find("ProgressBar");
+                    if (null != slider)
+                    {
+                        bar = Math.Max(bar, slider.GetComponent<Slider>().value);
+                        contents.Add(GameObject.Find("ProgressContent").GetComponent<Text>().text);
+                    }
+                    return "Menu" == World.ActiveScene;
+                }, 30);
+
+                Assert.Equal("Menu", World.ActiveScene);
+                Assert.True(bar > 0.5f);
+                Assert.Contains("正在下载版本文件", contents);
+                Assert.True(World.Logged("json string:"));
+                string persistent = Application.persistentDataPath;
+                Assert.All(sFiles, f => Assert.True(File.Exists(Path.Combine(persistent, f))));
+                Assert.True(World.Logged("public mi:F8749051879AF2EB0F13335C6E570F8B"));
+                Assert.True(World.Logged("scene mi:1A80BD4163E58A3257DB36621A120907"));
+                DateTime written = File.GetLastWriteTimeUtc(Path.Combine(persistent, "menu"));
+
+                World.Restart();
+                Runner.Start("Loading");
+                Assert.True(World.Until(() => "Menu" == World.ActiveScene, 30));
+                Assert.Equal(sFiles.Length, World.Count("local md5:"));
+                Assert.False(World.Logged("file not exist"));
+                Assert.Equal(written, File.GetLastWriteTimeUtc(Path.Combine(persistent, "menu")));
+            }
+        }
+
+        [Fact]
+        public void LoadingTriesThreeMoreTimesWhenTheHostIsDownAndKnowsItsPlatforms()
+        {
+            World.Reset("WindowsPlayer");
+            Runner.Start("Loading");
+            Assert.True(World.Until(() => World.Logged("try count is out"), 30));
+            Assert.True(World.Logged("try again download version file:2"));
+            Assert.True(World.Logged("try again download version file:0"));
+            Assert.Equal(4, World.Count("load version file error:"));
+
+            World.Reset();
+            Runner.Start("Loading");
+            Runner.Wait(0.1f);
+            Assert.True(World.Logged("unknow platform"));
+            Assert.Equal("Loading", World.ActiveScene);
+        }
+
+        [Fact]
+        public void AndroidDownloadsTheNewerAppAndStartsItsInstall()
+        {
+            using (World.VersionHost())
+            {
+                World.Reset("Android");
+                Runner.Start("Loading");
+                Assert.True(World.Until(() => World.Logged("Install New Apk Ok"), 30));
+
+                Assert.True(World.Logged("version current:1.0.0; version server:1.0.1"));
+                Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "pritevo.apk")));
+                Assert.True(World.Logged("android: com.unity3d.player.UnityPlayer.currentActivity.startActivity(android.content.Intent)"));
+            }
+        }
+
+        [Fact]
+        public void MenuJumpsToAGameThroughTheLoaderAndBack()
+        {
+            using (World.VersionHost())
+                LoadToMenu();
+
+            Runner.Execute("button Tetris");
+            Assert.True(World.Until(() => "Tetris" == World.ActiveScene, 5));
+            Assert.True(World.Logged("scene mi:F5FDD10BD456B0CDA3314AD54162ADA7"));
+
+            Runner.Execute("button Menu");
+            Runner.Wait(0.1f);
+            Assert.Equal("Menu", World.ActiveScene);
+            Runner.Execute("button Back");
+            Runner.Wait(0.1f);
+            Assert.Equal("Tetris", World.ActiveScene);
+        }
+
+        [Fact]
+        public void EscapeAsksBeforeQuittingAndTwiceQuits()
+        {
+            World.Reset();
+            Runner.Start("Menu");
+            Runner.Wait(1.5f);
+            Text content = GameObject.Find("MessageText").GetComponent<Text>();
+
+            Runner.Execute("key Escape");
+            Assert.Equal("是否退出游戏？", content.text);
+            Assert.Equal(Vector3.zero, GameObject.Find("MessageBox").transform.localPosition);
+            Runner.Execute("button No");
+            Assert.Equal(9999f, GameObject.Find("MessageBox").transform.localPosition.x);
+            Assert.False(PlayerLoop.QuitRequested);
+
+            Runner.Execute("button Exit");
+            Runner.Execute("button Yes");
+            Assert.True(PlayerLoop.QuitRequested);
+
+            World.Reset();
+            Runner.Start("Menu");
+            Runner.Wait(1.5f);
+            Runner.Execute("key Escape");
+            Runner.Wait(0.5f);
+            Runner.Execute("key Escape");
+            Assert.True(PlayerLoop.QuitRequested);
+        }
+
+        static object Call(object target, string name, params object[] args)
+        {
+            return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(target, args);
+        }
+
+        [Fact]
+        public void AppVersionsAreComparedPartByPart()
+        {
+            World.Reset();
+            ModuleHotUpdate update = new GameObject().AddComponent<ModuleHotUpdate>();
+            Assert.True((int)Call(update, "GetVersionFromString", "1.0.10") > (int)Call(update, "GetVersionFromString", "1.0.9"));
+            Assert.True((int)Call(update, "GetVersionFromString", "2.0.0") > (int)Call(update, "GetVersionFromString", "1.999.999"));
+            Assert.Equal(0, (int)Call(update, "GetVersionFromString", "1.0"));
+        }
+
+        [Fact]
+        public void AFileWhoseMd5MatchesIsSkipped()
+        {
+            World.Reset("WindowsPlayer");
+            ModuleHotUpdate update = new GameObject().AddComponent<ModuleHotUpdate>();
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "same"), "abc");
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "changed"), "old");
+            JsonObject json = SimpleJson.SimpleJson.DeserializeObject("{\"sources\":[{\"name\":\"a\",\"path\":\"http://version.example/\"}],\"files\":["
+                + "{\"name\":\"same\",\"path\":\"same\",\"md5\":\"900150983CD24FB0D6963F7D28E17F72\"},"
+                + "{\"name\":\"changed\",\"path\":\"changed\",\"md5\":\"900150983CD24FB0D6963F7D28E17F72\"},"
+                + "{\"name\":\"new\",\"path\":\"new\",\"md5\":\"900150983CD24FB0D6963F7D28E17F72\"}]}") as JsonObject;
+
+            Assert.True((bool)Call(update, "UpdateFile", json));
+
+            System.Collections.IList files = (System.Collections.IList)typeof(ModuleHotUpdate).GetField("mFileMap", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(update);
+            Assert.Equal(new[] { "changed", "new" }, files.Cast<object>().Select(f => f.GetType().GetField("Name").GetValue(f)));
+        }
+
+        [Fact]
+        public void AVersionFileWithABomIsRead()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+            string version = Path.Combine(root, "pritevo/windows/version_default.json");
+            Directory.CreateDirectory(Path.GetDirectoryName(version));
+            File.WriteAllBytes(version, new byte[] { 0xEF, 0xBB, 0xBF }.Concat(File.ReadAllBytes(Path.Combine(World.Www, "pritevo/windows/version_default.json"))).ToArray());
+
+            using (World.VersionHost(root))
+            {
+                World.Reset("WindowsPlayer");
+                Runner.Start("Loading");
+                Assert.True(World.Until(() => World.Logged("file not exist:"), 10));
+            }
+            Assert.True(World.Logged("data content BOM,jump BOM"));
+            Assert.False(World.Logged("decode json file failed"));
+        }
+
+        [Fact]
+        public void AMissingBundleFileIsLogged()
+        {
+            World.Reset();
+            Runner.Start("Menu");
+            ModuleSceneLoader.GetInstance().LoadScene("Tank");
+            Runner.Wait(0.5f);
+
+            Assert.True(World.Logged("file not find:" + Application.persistentDataPath + "/public_asset"));
+            Assert.True(World.Logged("file not find:" + Application.persistentDataPath + "/tank_asset"));
+            Assert.True(World.Logged("file not find:" + Application.persistentDataPath + "/tank"));
+        }
+
+        [Fact]
+        public void ModuleDataWritesAndReadsAValueBack()
+        {
+            World.Reset();
+            Assert.Equal("MainScene", ModuleData.GetInstance().Read<string>("scene.last_name", "MainScene"));
+            ModuleData.GetInstance().Write<string>("scene.last_name", "Tank");
+            Assert.Equal("Tank", ModuleData.GetInstance().Read<string>("scene.last_name", "MainScene"));
+        }
+    }
+}
