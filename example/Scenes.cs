@@ -17,6 +17,7 @@ namespace Example
             PlayerLoop.RegisterScene("Loading", Loading);
             PlayerLoop.RegisterScene("Menu", Menu);
             PlayerLoop.RegisterScene("Tetris", Tetris);
+            PlayerLoop.RegisterScene("Landmine", Landmine);
         }
 
         /// <summary>The persistent services, each with ModuleSingleton. The Loading scene makes them
@@ -36,6 +37,12 @@ namespace Example
             box.mButton2 = MakeButton("No", box.transform, 80, -60, null);
             UiMessageTip tip = Ui("Tip", messages.transform, 0, -200).AddComponent<UiMessageTip>();
             tip.mText = Label("TipText", tip.transform, 0, 0);
+
+            if (loading)
+            {
+                GameObject network = new GameObject("Network", typeof(ClientPomeloDonet), typeof(ModuleHeartbeat), typeof(ModuleSingleton));
+                network.GetComponent<ModuleHeartbeat>().mRoute = "connector.connectorHandler.heartbeat";
+            }
         }
 
         /// <summary>A button that goes back to Menu through ModuleJumpScene, which remembers this scene.</summary>

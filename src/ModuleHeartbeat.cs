@@ -16,6 +16,6 @@ public class ModuleHeartbeat:MonoBehaviour
     {
         JsonObject paramHeat = new JsonObject();
         paramHeat.Add("name", "heartbeat");
-        ServiceMessage.GetInstance().Notify<string, JsonObject>("client_request", mRoute, paramHeat);
+        ServiceMessage.GetInstance().Notify<string, JsonObject, System.Action<Pomelo.DotNetClient.Message>>("client_request", mRoute, paramHeat, null);
     }
 }

@@ -34,7 +34,7 @@ namespace GameServer
             catch (SocketException)
             {
             }
-            catch (ObjectDisposedException)
+            catch (Exception e) when (e is ObjectDisposedException || e is InvalidOperationException)
             {
             }
         }
