@@ -18,6 +18,7 @@ namespace Example
             PlayerLoop.RegisterScene("Menu", Menu);
             PlayerLoop.RegisterScene("Tetris", Tetris);
             PlayerLoop.RegisterScene("Landmine", Landmine);
+            PlayerLoop.RegisterScene("Poker", Poker);
         }
 
         /// <summary>The persistent services, each with ModuleSingleton. The Loading scene makes them

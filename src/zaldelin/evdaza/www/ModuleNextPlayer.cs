@@ -73,7 +73,7 @@ namespace zaldelin.evdaza.www
             }
 
             // 出牌
-            ServiceMessage.GetInstance().SendMessage("change_player");
+            ServiceMessage.GetInstance().Notify("change_player");
         }
 
         /// <summary>

@@ -120,7 +120,7 @@ namespace zaldelin.evdaza.www
                         continue;
                     }
 
-                    if(poker != iter.Poker)
+                    if(!InfoPoker.EqualByNumber(poker, iter.Poker))
                     {
                         bSame = false;
                         break;
@@ -164,9 +164,9 @@ namespace zaldelin.evdaza.www
                 }
                 if(true == bLong)
                 {
-                    // Each triple must carry one extra card, so two triples need 6 cards. Only the
+                    // Each triple must carry one extra card, so two triples need 8 cards. Only the
                     // triples are stored, so the extras are left out of hand.Pokers.
-                    if (2 * repeats.Count + repeats.Count == pokers.Count)
+                    if (3 * repeats.Count + repeats.Count == pokers.Count)
                     {
                         foreach (List<InfoPoker> iter in repeats)
                         {

@@ -39,11 +39,13 @@ namespace zaldelin.evdaza.www
 		void OnEnable()
         {
             ServiceMessage.GetInstance().AddListener<InfoPlayer>("ui_fa_pai", UiFaPai);
+            ServiceMessage.GetInstance().AddListener<InfoHand>("ui_chu_pai", UiChuPai);
         }
 
         void OnDisable()
         {
             ServiceMessage.GetInstance().RemoveListener<InfoPlayer>("ui_fa_pai", UiFaPai);
+            ServiceMessage.GetInstance().RemoveListener<InfoHand>("ui_chu_pai", UiChuPai);
         }
 
         /// <summary>
