@@ -19,6 +19,7 @@ namespace Example
             PlayerLoop.RegisterScene("Tetris", Tetris);
             PlayerLoop.RegisterScene("Landmine", Landmine);
             PlayerLoop.RegisterScene("Poker", Poker);
+            PlayerLoop.RegisterScene("Tank", Tank);
         }
 
         /// <summary>The persistent services, each with ModuleSingleton. The Loading scene makes them

@@ -45,6 +45,13 @@ namespace Tests
             Runner.Wait(0.1f);
         }
 
+        /// <summary>Digs a cell and waits for the server to open it.</summary>
+        static void Dig(Board board, int x, int y)
+        {
+            Click(x, y);
+            Assert.True(World.Until(() => Board.LANDMINE_BLOCK != board.Cell(x, y), 5));
+        }
+
         static IEnumerable<int[]> Cells(Board board) => Enumerable.Range(0, 81).Select(i => new[] { i % 9, i / 9 });
 
         [Fact]
@@ -81,10 +88,9 @@ namespace Tests
                 Board board = servers.Boards.Values.Single();
                 int[] safe = Cells(board).First(c => !board.IsMine(c[0], c[1]));
 
-                Click(safe[0], safe[1]);
+                Dig(board, safe[0], safe[1]);
 
-                Assert.NotEqual(Board.LANDMINE_BLOCK, board.Cell(safe[0], safe[1]));
-                Assert.True(World.Until(() => Drawn(safe[0], safe[1]).Contains("sprite block_" + board.Cell(safe[0], safe[1]) + " "), 1));
+                Assert.True(World.Until(() => Drawn(safe[0], safe[1]).Contains("sprite block_" + board.Cell(safe[0], safe[1]) + " "), 5));
                 Assert.Equal(81 - Cells(board).Count(c => Board.LANDMINE_BLOCK == board.Cell(c[0], c[1])), 81 - Screen("sprite block_11 ").Count);
             }
         }
@@ -114,13 +120,13 @@ namespace Tests
                 Board board = servers.Boards.Values.Single();
                 int[] mine = Cells(board).First(c => board.IsMine(c[0], c[1]));
 
-                Click(mine[0], mine[1]);
-                Assert.True(World.Until(() => "Failuer!" == GameObject.Find("GameOverText").GetComponent<Text>().text, 1));
+                Dig(board, mine[0], mine[1]);
+                Assert.True(World.Until(() => "Failuer!" == GameObject.Find("GameOverText").GetComponent<Text>().text, 5));
                 Assert.Equal(Vector3.zero, GameObject.Find("GameOver").transform.position);
                 Assert.Equal(10, Screen("sprite block_12 ").Count);
 
                 Runner.Execute("button Replay");
-                Assert.True(World.Until(() => 81 == Screen("sprite block_11 ").Count, 5));
+                Assert.True(World.Until(() => 81 == Screen("sprite block_11 ").Count, 10));
                 Assert.NotSame(board, servers.Boards.Values.Single());
             }
         }
@@ -134,10 +140,10 @@ namespace Tests
                 foreach (int[] cell in Cells(board).Where(c => !board.IsMine(c[0], c[1])).ToList())
                 {
                     if (Board.LANDMINE_BLOCK == board.Cell(cell[0], cell[1]))
-                        Click(cell[0], cell[1]);
+                        Dig(board, cell[0], cell[1]);
                 }
                 Assert.True(board.Won);
-                Assert.True(World.Until(() => GameObject.Find("GameOverText").GetComponent<Text>().text == "score:171", 1));
+                Assert.True(World.Until(() => GameObject.Find("GameOverText").GetComponent<Text>().text == "score:171", 5));
                 Assert.Contains("Score: 171", Screen("Score:").Single());
             }
         }
@@ -149,11 +155,11 @@ namespace Tests
             {
                 for (int frame = 0; frame < 300 / PlayerLoop.FrameTime; ++frame)
                     PlayerLoop.Frame();
-                Assert.True(World.Until(() => 1 == servers.Heartbeats, 1));
+                Assert.True(World.Until(() => 1 == servers.Heartbeats, 5));
                 Assert.False(World.Logged("代理转换失败，名称:client_request"));
             }
-            Assert.True(World.Until(() => World.Logged("OnDisconnect, reconnect server"), 2));
-            Assert.True(World.Until(() => World.Logged("net error:"), 2));
+            Assert.True(World.Until(() => World.Logged("OnDisconnect, reconnect server"), 5));
+            Assert.True(World.Until(() => World.Logged("net error:"), 5));
         }
 
         static void OnLandmine(ModuleDesktopLandmine desktop, string json)

@@ -104,16 +104,19 @@ namespace Tests
             using (World.VersionHost())
                 LoadToMenu();
 
-            Runner.Execute("button Tetris");
-            Assert.True(World.Until(() => "Tetris" == World.ActiveScene, 5));
-            Assert.True(World.Logged("scene mi:F5FDD10BD456B0CDA3314AD54162ADA7"));
+            foreach (string game in new[] { "Tetris", "Tank", "Landmine", "Poker" })
+            {
+                Runner.Execute("button " + game);
+                Assert.True(World.Until(() => game == World.ActiveScene, 5));
+                Assert.True(World.Logged("load asset:file:///" + Application.persistentDataPath + "/" + game.ToLower()));
 
-            Runner.Execute("button Menu");
-            Runner.Wait(0.1f);
-            Assert.Equal("Menu", World.ActiveScene);
+                Runner.Execute("button Menu");
+                Runner.Wait(0.1f);
+                Assert.Equal("Menu", World.ActiveScene);
+            }
             Runner.Execute("button Back");
             Runner.Wait(0.1f);
-            Assert.Equal("Tetris", World.ActiveScene);
+            Assert.Equal("Poker", World.ActiveScene);
         }
 
         [Fact]
@@ -201,11 +204,10 @@ namespace Tests
             World.Reset();
             Runner.Start("Menu");
             ModuleSceneLoader.GetInstance().LoadScene("Tank");
-            Runner.Wait(0.5f);
 
+            Assert.True(World.Until(() => World.Logged("file not find:" + Application.persistentDataPath + "/tank\n"), 10));
             Assert.True(World.Logged("file not find:" + Application.persistentDataPath + "/public_asset"));
             Assert.True(World.Logged("file not find:" + Application.persistentDataPath + "/tank_asset"));
-            Assert.True(World.Logged("file not find:" + Application.persistentDataPath + "/tank"));
         }
 
         [Fact]

@@ -67,10 +67,11 @@ namespace Tests
 
         public static string Www => Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/www"));
 
+        /// <summary>Whether a line holds that text; a "\n" at its end stands for the line's end.</summary>
         public static bool Logged(string part)
         {
             lock (Log)
-                return Log.Any(l => l.Contains(part));
+                return Log.Any(l => (l + "\n").Contains(part));
         }
 
         public static int Count(string part)

@@ -133,6 +133,12 @@ namespace UnityEngine
             return sPrefabs.TryGetValue(path, out prefab) ? prefab : null;
         }
 
+        /// <summary>The components of that type on the scene's active objects, for the host.</summary>
+        public static List<T> Live<T>()
+        {
+            return sObjects.Where(o => o.activeInHierarchy).SelectMany(o => o.mComponents).Where(c => !c.mDestroyed).OfType<T>().ToList();
+        }
+
         /// <summary>Runs an action on the main thread after that many frames.</summary>
         public static void Post(int frames, Action action)
         {
@@ -711,7 +717,7 @@ namespace UnityEngine
                 case UI.Slider slider:
                     return string.Format(CultureInfo.InvariantCulture, "slider {0:F2}", slider.value);
                 case LineRenderer line:
-                    return "line " + string.Join(" ", Enumerable.Range(0, line.positionCount).Select(i => line.GetPosition(i).ToString()));
+                    return "line " + line.startColor + " " + string.Join(" ", Enumerable.Range(0, line.positionCount).Select(i => line.GetPosition(i).ToString()));
                 default:
                     return null;
             }

@@ -66,7 +66,7 @@ namespace tank.pritevo.evdaza
             if (0 < modules.Count && 0.6f < UnityEngine.Random.Range(0, 1f))
             {
                 module = modules[UnityEngine.Random.Range(0, modules.Count)];
-                mTank.Fire(module.transform.position);
+                mTank.Fire(module.transform.position - transform.position);
             }
         }
 
