@@ -135,7 +135,7 @@ namespace Example
 
         static void Handle<T>(GameObject go, Action<T, PointerEventData> call, Vector2 position)
         {
-            PointerEventData data = new PointerEventData { position = position, pointerPress = go };
+            PointerEventData data = new PointerEventData { position = position };
             foreach (T handler in go.GetComponents<T>())
                 call(handler, data);
         }

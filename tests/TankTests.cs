@@ -69,7 +69,7 @@ namespace Tests
             Runner.Execute("drag GunStick 0 -40");
             Runner.Execute("release GunStick");
             Runner.Wait(1.2f);
-            Vector3 gun = User.transform.Find("Gun").rotation * Vector3.up;
+            Vector3 gun = User.transform.GetChild(0).rotation * Vector3.up;
             Assert.True(gun.y < -0.99f);
             Assert.Contains(Screen("sprite bullet_1"), l => true);
         }
@@ -79,17 +79,16 @@ namespace Tests
         {
             Start();
             ModuleMoveAuto move = User.GetComponent<ModuleMoveAuto>();
-            Transform power = GameObject.Find("Power").transform;
 
             Runner.Execute("press Speed");
             Assert.Equal(3f, move.SpeedRate);
             Runner.Wait(0.5f);
-            Assert.True(power.Find("PowerBar").localScale.x < 0.7f);
+            Assert.True(GameObject.Find("PowerBar").transform.localScale.x < 0.7f);
             Runner.Execute("release Speed");
             Assert.Equal(1f, move.SpeedRate);
-            float drained = power.Find("PowerBar").localScale.x;
+            float drained = GameObject.Find("PowerBar").transform.localScale.x;
             Runner.Wait(0.5f);
-            Assert.True(power.Find("PowerBar").localScale.x > drained);
+            Assert.True(GameObject.Find("PowerBar").transform.localScale.x > drained);
 
             Runner.Execute("press Speed");
             Runner.Wait(1.5f);
@@ -124,7 +123,7 @@ namespace Tests
         public void ABoxGivesItsSkillWithACountingIconAndTheBonusEnds()
         {
             Start();
-            IModuleGun gun = User.transform.Find("Gun").GetComponent<IModuleGun>();
+            IModuleGun gun = User.transform.GetChild(0).GetComponent<IModuleGun>();
             InfoItem item = SingletonItemManager.GetInstance().RandomItem(1, 1);
             while (1 != item.Template.Id)
                 item = SingletonItemManager.GetInstance().RandomItem(1, 1);
@@ -203,7 +202,7 @@ namespace Tests
         public void ASkillsBonusIsTakenBackWhenItEndsOrIsDestroyed()
         {
             Start();
-            IModuleGun gun = User.transform.Find("Gun").GetComponent<IModuleGun>();
+            IModuleGun gun = User.transform.GetChild(0).GetComponent<IModuleGun>();
             ModuleMoveAuto move = User.GetComponent<ModuleMoveAuto>();
             InfoItem attack = new InfoItem { Template = new ItemTemplate { Id = 1 }, Time = 1f, Param = new List<string> { "10" } };
             User.AddComponent<ModuleSkillAttackAddition>().Item = attack;

@@ -55,8 +55,6 @@ namespace Pomelo.DotNetClient
             Send(MessageType.MSG_REQUEST, id, route, msg);
         }
 
-        public void notify(string route, JsonObject msg) => Send(MessageType.MSG_NOTIFY, 0, route, msg);
-
         /// <summary>Pushes of that route go to the action.</summary>
         public void on(string route, Action<Message> action)
         {

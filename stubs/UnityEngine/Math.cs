@@ -13,7 +13,6 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
         public static Vector2 up => new Vector2(0, 1);
         public static Vector2 right => new Vector2(1, 0);
 
@@ -131,8 +130,6 @@ namespace UnityEngine
             return AxisAngle(Vector3.up, y) * AxisAngle(Vector3.right, x) * AxisAngle(Vector3.forward, z);
         }
 
-        public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
-
         public static Quaternion FromToRotation(Vector3 from, Vector3 to)
         {
             Vector3 a = from.normalized;
@@ -174,15 +171,12 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int i) => Math.Abs(i);
         public static float Floor(float f) => (float)Math.Floor(f);
-        public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Min(float a, float b) => a < b ? a : b;
-        public static int Min(int a, int b) => a < b ? a : b;
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
     }
@@ -199,8 +193,6 @@ namespace UnityEngine
 
         /// <summary>An int in [min, max); min when max is not above min.</summary>
         public static int Range(int min, int max) => max > min ? sRandom.Next(min, max) : min;
-
-        public static float value => (float)sRandom.NextDouble();
     }
 
     public struct Color
@@ -215,7 +207,6 @@ namespace UnityEngine
         public static Color red => new Color(1, 0, 0);
         public static Color green => new Color(0, 1, 0);
         public static Color white => new Color(1, 1, 1);
-        public static Color black => new Color(0, 0, 0);
 
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
     }

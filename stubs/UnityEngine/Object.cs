@@ -173,20 +173,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            T found = GetComponent<T>();
-            if (null != found)
-                return found;
-            foreach (Transform child in mTransform.mChildren)
-            {
-                found = child.gameObject.GetComponentInChildren<T>();
-                if (null != found)
-                    return found;
-            }
-            return default(T);
-        }
-
         /// <summary>The first active object of the scene with that name.</summary>
         public static GameObject Find(string name)
         {
@@ -248,7 +234,6 @@ namespace UnityEngine
         public T GetComponent<T>() => mGameObject.GetComponent<T>();
         public Component GetComponent(Type type) => mGameObject.GetComponent(type);
         public T[] GetComponents<T>() => mGameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => mGameObject.GetComponentInChildren<T>();
         public void SendMessage(string methodName) => mGameObject.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => mGameObject.SendMessage(methodName, value);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => mGameObject.SendMessage(methodName, value, options);
@@ -272,23 +257,18 @@ namespace UnityEngine
                 PlayerLoop.RefreshComponent(this);
             }
         }
-
-        public bool isActiveAndEnabled => mLive;
     }
 
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => PlayerLoop.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this);
         public void Invoke(string methodName, float time) => PlayerLoop.AddInvoke(this, methodName, time, -1f);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => PlayerLoop.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => PlayerLoop.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => PlayerLoop.IsInvoking(this, methodName);
-        public static void print(object message) => Debug.Log(message);
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 mLocalPosition = Vector3.zero;
         internal Quaternion mLocalRotation = Quaternion.identity;
@@ -300,12 +280,6 @@ namespace UnityEngine
         {
             get { return mLocalPosition; }
             set { mLocalPosition = value; }
-        }
-
-        public Quaternion localRotation
-        {
-            get { return mLocalRotation; }
-            set { mLocalRotation = value; }
         }
 
         public Vector3 localScale
@@ -382,31 +356,6 @@ namespace UnityEngine
             mParent.mChildren.Insert(index, this);
         }
 
-        public int GetSiblingIndex() => null == mParent ? 0 : mParent.mChildren.IndexOf(this);
-
-        /// <summary>The child with that name, or a path of names split by '/'.</summary>
-        public Transform Find(string path)
-        {
-            Transform current = this;
-            foreach (string part in path.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform child in current.mChildren)
-                {
-                    if (child.name == part)
-                    {
-                        next = child;
-                        break;
-                    }
-                }
-                if (null == next)
-                    return null;
-                current = next;
-            }
-            return current;
-        }
-
-        public IEnumerator GetEnumerator() => mChildren.ToArray().GetEnumerator();
     }
 
     /// <summary>A UI object's transform; the anchors sit at the parent's centre, so anchoredPosition

@@ -37,7 +37,7 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = Vector2.one;
+        public Vector2 size { get; set; } = new Vector2(1, 1);
         public Vector2 offset { get; set; } = Vector2.zero;
 
         internal override void Box(out Vector2 centre, out Vector2 axisX, out Vector2 axisY, out float halfX, out float halfY)

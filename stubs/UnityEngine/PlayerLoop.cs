@@ -64,8 +64,6 @@ namespace UnityEngine
         /// <summary>Registers the builder that makes the scene of that name.</summary>
         public static void RegisterScene(string name, Action builder) => sScenes[name] = builder;
 
-        public static bool HasScene(string name) => sScenes.ContainsKey(name);
-
         /// <summary>Runs a builder: the objects it makes wake (Awake, OnEnable) only after it returns,
         /// as a scene's objects wake with their inspector values already set.</summary>
         public static void Build(Action builder)
@@ -386,15 +384,6 @@ namespace UnityEngine
             return state.Handle;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (CoroutineState state in sCoroutines)
-            {
-                if (state.Owner == (object)owner)
-                    state.Handle.mDone = true;
-            }
-        }
-
         static void Step(CoroutineState state)
         {
             try
@@ -462,11 +451,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
             sInvokes.RemoveAll(i => i.Owner == (object)owner && (null == method || i.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return sInvokes.Exists(i => i.Owner == (object)owner && i.Method == method);
         }
 
         static void RunInvokes()

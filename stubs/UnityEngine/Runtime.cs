@@ -18,13 +18,11 @@ namespace UnityEngine
         public static float deltaTime => PlayerLoop.FrameTime;
         /// <summary>Advances with the frames, as the game time does.</summary>
         public static float realtimeSinceStartup => (float)PlayerLoop.sTime;
-        public static int frameCount => PlayerLoop.sFrame;
     }
 
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4,
@@ -57,15 +55,10 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
         WindowsPlayer = 2,
         WindowsWebPlayer = 5,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
         Android = 11,
         LinuxPlayer = 13,
-        LinuxEditor = 16,
     }
 
     public static class Application
@@ -118,16 +111,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273,
-        DownArrow = 274,
-        RightArrow = 275,
-        LeftArrow = 276,
     }
 
     public enum TouchPhase
@@ -143,7 +127,6 @@ namespace UnityEngine
     {
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
-        public int fingerId { get; set; }
     }
 
     /// <summary>Device input of the current frame; the host sets it before a frame and it is cleared
@@ -161,7 +144,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => sMouseUp[button];
         public static int touchCount => sTouches.Length;
         public static Touch[] touches => (Touch[])sTouches.Clone();
-        public static Touch GetTouch(int index) => sTouches[index];
 
         #region host
         public static void HostKeyDown(KeyCode key) => sKeysDown.Add(key);
@@ -218,8 +200,6 @@ namespace UnityEngine
             File.WriteAllText(FilePath, JsonSerializer.Serialize(all));
         }
 
-        public static bool HasKey(string key) => ReadAll().ContainsKey(key);
-        public static void Save() { }
     }
 
     public class Texture2D : Object
@@ -310,8 +290,6 @@ namespace UnityEngine
             }
             return asset as T;
         }
-
-        public void Unload(bool unloadAllLoadedObjects) { }
     }
 
     /// <summary>A GET of an http:// or file:// URL, done in the background.</summary>
@@ -409,7 +387,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 2.4f;
-        public bool orthographic = true;
 
         /// <summary>The first live camera.</summary>
         public static Camera main => PlayerLoop.sBehaviours.OfType<Camera>().FirstOrDefault(c => c.mLive);

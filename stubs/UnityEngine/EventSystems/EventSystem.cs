@@ -7,7 +7,6 @@ namespace UnityEngine.EventSystems
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
@@ -17,7 +16,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 position { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public class EventSystem

@@ -12,7 +12,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => mListeners.Add(call);
         public void RemoveListener(UnityAction call) => mListeners.Remove(call);
-        public void RemoveAllListeners() => mListeners.Clear();
 
         public void Invoke()
         {
@@ -27,7 +26,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) => mListeners.Add(call);
         public void RemoveListener(UnityAction<T0> call) => mListeners.Remove(call);
-        public void RemoveAllListeners() => mListeners.Clear();
 
         public void Invoke(T0 arg0)
         {

@@ -73,13 +73,11 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent { }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-        public void OnPointerClick(PointerEventData eventData) => onClick.Invoke();
     }
 
     public class Slider : Selectable
