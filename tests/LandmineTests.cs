@@ -35,9 +35,16 @@ namespace Tests
 
         static List<string> Screen(string part) => Runner.Execute("screen").Where(l => l.Contains(part)).ToList();
 
-        static string Cell(int x, int y) => string.Format(System.Globalization.CultureInfo.InvariantCulture, "at ({0:F2}, {1:F2})", -1.28f + 0.32f * x, -1.28f + 0.32f * y).Replace("(-0.00", "(0.00").Replace(" -0.00)", " 0.00)");
-
-        static string Drawn(int x, int y) => Screen("sprite block_").Single(l => l.EndsWith(Cell(x, y)) || l.EndsWith(Cell(x, y).Replace("(0.00", "(-0.00").Replace(" 0.00)", " -0.00)")));
+        /// <summary>The sprite drawn at the centre of cell (x, y).</summary>
+        static string Drawn(int x, int y)
+        {
+            return Screen("sprite block_").Single(l =>
+            {
+                string[] at = l.Substring(l.LastIndexOf('(') + 1).TrimEnd(')').Split(", ");
+                return Math.Abs(float.Parse(at[0], System.Globalization.CultureInfo.InvariantCulture) - (-1.28f + 0.32f * x)) < 0.005f
+                    && Math.Abs(float.Parse(at[1], System.Globalization.CultureInfo.InvariantCulture) - (-1.28f + 0.32f * y)) < 0.005f;
+            });
+        }
 
         static void Click(int x, int y)
         {
@@ -52,7 +59,7 @@ namespace Tests
             Assert.True(World.Until(() => Board.LANDMINE_BLOCK != board.Cell(x, y), 5));
         }
 
-        static IEnumerable<int[]> Cells(Board board) => Enumerable.Range(0, 81).Select(i => new[] { i % 9, i / 9 });
+        static IEnumerable<int[]> Cells(Board board) => Enumerable.Range(0, board.Width * board.Height).Select(i => new[] { i % board.Width, i / board.Width });
 
         [Fact]
         public void TheClientLogsInThroughTheGateAndTheConnector()

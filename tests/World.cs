@@ -29,9 +29,7 @@ namespace Tests
         /// <summary>A new engine, the default platform and an empty persistent folder.</summary>
         public static void Reset(string platform = null)
         {
-            PlayerLoop.Reset();
-            lock (Log)
-                Log.Clear();
+            Restart();
             Environment.SetEnvironmentVariable("UNITY_PLATFORM", platform);
             string persistent = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", persistent);

@@ -67,7 +67,7 @@ namespace UnityEngine
     {
         static HashSet<long> sContacts = new HashSet<long>();
 
-        static IEnumerable<Collider2D> Live() => PlayerLoop.sBehaviours.OfType<Collider2D>().Where(c => c.mLive).ToList();
+        static List<Collider2D> Live() => PlayerLoop.sBehaviours.OfType<Collider2D>().Where(c => c.mLive).ToList();
 
         static bool Separated(Vector2 axis, Vector2[] a, Vector2[] b)
         {
@@ -123,7 +123,7 @@ namespace UnityEngine
 
         internal static void Step()
         {
-            List<Collider2D> colliders = Live().ToList();
+            List<Collider2D> colliders = Live();
             HashSet<long> contacts = new HashSet<long>();
             for (int i = 0; i < colliders.Count; ++i)
             {

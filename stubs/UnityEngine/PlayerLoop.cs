@@ -144,14 +144,6 @@ namespace UnityEngine
                 sPosted.Add(new KeyValuePair<int, Action>(NextFrame + frames - 1, action));
         }
 
-        /// <summary>Runs frames for that much game time.</summary>
-        public static void Run(float seconds)
-        {
-            int frames = (int)Math.Round(seconds / FrameTime);
-            for (int i = 0; i < frames && !QuitRequested; ++i)
-                Frame();
-        }
-
         /// <summary>Destroys every object and clears the loop, the scenes and the prefabs: a new
         /// start, for tests.</summary>
         public static void Reset()
@@ -302,7 +294,8 @@ namespace UnityEngine
                 behaviour.mAwoken = true;
                 Call(behaviour, "Awake");
             }
-            bool live = active && behaviour.mEnabled && !behaviour.mDestroyed && go.activeInHierarchy;
+            // Awake may have deactivated the object.
+            bool live = active && behaviour.mEnabled && go.activeInHierarchy;
             if (live && !behaviour.mLive)
             {
                 behaviour.mLive = true;
@@ -579,7 +572,10 @@ namespace UnityEngine
                 copy = CloneObject(original, null, map, pairs);
                 copy.name = original.name + "(Clone)";
                 foreach (KeyValuePair<Component, Component> pair in pairs)
+                {
                     CopyFields(pair.Key, pair.Value, map);
+                    OnAdded(pair.Value);
+                }
             });
             return copy;
         }
@@ -610,11 +606,6 @@ namespace UnityEngine
             }
             foreach (Transform child in source.transform.mChildren)
                 CloneObject(child.gameObject, copy.transform, map, pairs);
-            foreach (KeyValuePair<Component, Component> pair in pairs)
-            {
-                if (pair.Value.gameObject == copy)
-                    OnAdded(pair.Value);
-            }
             return copy;
         }
 

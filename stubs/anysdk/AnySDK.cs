@@ -74,7 +74,7 @@ namespace anysdk
             mMethod = method;
         }
 
-        protected void Answer(int code, string msg)
+        internal void Answer(int code, string msg)
         {
             string message = AnySDKUtil.Message(code, msg);
             PlayerLoop.Post(1, () =>
@@ -115,8 +115,6 @@ namespace anysdk
     {
         static readonly AnySDKUser sInstance = new AnySDKUser();
         public static AnySDKUser getInstance() => sInstance;
-
-        internal new void Answer(int code, string msg) => base.Answer(code, msg);
 
         public void login() => Answer((int)ProtocolSDKMsg.CODE_LOGIN_SUCCEED, "stand-in user");
         public void login(Dictionary<string, string> info) => login();
