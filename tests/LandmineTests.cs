@@ -26,10 +26,10 @@ namespace Tests
             {
                 World.Reset("WindowsPlayer");
                 Runner.Start("Loading");
-                Assert.True(World.Until(() => "Menu" == World.ActiveScene && World.Logged("login type:"), 30));
+                Assert.True(World.Answered(() => "Menu" == World.ActiveScene && World.Logged("login type:")));
             }
             Runner.Execute("button Landmine");
-            Assert.True(World.Until(() => 81 == Screen("sprite block_").Count, 10));
+            Assert.True(World.Answered(() => 81 == Screen("sprite block_").Count));
             return servers;
         }
 
@@ -56,7 +56,7 @@ namespace Tests
         static void Dig(Board board, int x, int y)
         {
             Click(x, y);
-            Assert.True(World.Until(() => Board.LANDMINE_BLOCK != board.Cell(x, y), 5));
+            Assert.True(World.Answered(() => Board.LANDMINE_BLOCK != board.Cell(x, y)));
         }
 
         static IEnumerable<int[]> Cells(Board board) => Enumerable.Range(0, board.Width * board.Height).Select(i => new[] { i % board.Width, i / board.Width });
@@ -97,7 +97,7 @@ namespace Tests
 
                 Dig(board, safe[0], safe[1]);
 
-                Assert.True(World.Until(() => Drawn(safe[0], safe[1]).Contains("sprite block_" + board.Cell(safe[0], safe[1]) + " "), 5));
+                Assert.True(World.Answered(() => Drawn(safe[0], safe[1]).Contains("sprite block_" + board.Cell(safe[0], safe[1]) + " ")));
                 Assert.Equal(81 - Cells(board).Count(c => Board.LANDMINE_BLOCK == board.Cell(c[0], c[1])), 81 - Screen("sprite block_11 ").Count);
             }
         }
@@ -128,12 +128,12 @@ namespace Tests
                 int[] mine = Cells(board).First(c => board.IsMine(c[0], c[1]));
 
                 Dig(board, mine[0], mine[1]);
-                Assert.True(World.Until(() => "Failuer!" == GameObject.Find("GameOverText").GetComponent<Text>().text, 5));
+                Assert.True(World.Answered(() => "Failuer!" == GameObject.Find("GameOverText").GetComponent<Text>().text));
                 Assert.Equal(Vector3.zero, GameObject.Find("GameOver").transform.position);
                 Assert.Equal(10, Screen("sprite block_12 ").Count);
 
                 Runner.Execute("button Replay");
-                Assert.True(World.Until(() => 81 == Screen("sprite block_11 ").Count, 10));
+                Assert.True(World.Answered(() => 81 == Screen("sprite block_11 ").Count));
                 Assert.NotSame(board, servers.Boards.Values.Single());
             }
         }
@@ -150,7 +150,7 @@ namespace Tests
                         Dig(board, cell[0], cell[1]);
                 }
                 Assert.True(board.Won);
-                Assert.True(World.Until(() => GameObject.Find("GameOverText").GetComponent<Text>().text == "score:171", 5));
+                Assert.True(World.Answered(() => GameObject.Find("GameOverText").GetComponent<Text>().text == "score:171"));
                 Assert.Contains("Score: 171", Screen("Score:").Single());
             }
         }
@@ -162,11 +162,11 @@ namespace Tests
             {
                 for (int frame = 0; frame < 300 / PlayerLoop.FrameTime; ++frame)
                     PlayerLoop.Frame();
-                Assert.True(World.Until(() => 1 == servers.Heartbeats, 5));
+                Assert.True(World.Answered(() => 1 == servers.Heartbeats));
                 Assert.False(World.Logged("代理转换失败，名称:client_request"));
             }
-            Assert.True(World.Until(() => World.Logged("OnDisconnect, reconnect server"), 5));
-            Assert.True(World.Until(() => World.Logged("net error:"), 5));
+            Assert.True(World.Answered(() => World.Logged("OnDisconnect, reconnect server")));
+            Assert.True(World.Answered(() => World.Logged("net error:")));
         }
 
         static void OnLandmine(ModuleDesktopLandmine desktop, string json)
@@ -227,7 +227,7 @@ namespace Tests
                 bool answered = false;
                 ServiceMessage.GetInstance().Notify<string, Action<Message>>("client_on", "player_info", m => answered = true);
                 ServiceMessage.GetInstance().Notify<string, JsonObject, Action<Message>>("client_request", "landmine.landmineHandler.enterDesktop", new JsonObject(), m => answered = true);
-                Assert.True(World.Until(() => World.Logged("login type:"), 5));
+                Assert.True(World.Answered(() => World.Logged("login type:")));
                 Runner.Wait(0.2f);
 
                 Assert.False(answered);

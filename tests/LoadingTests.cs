@@ -24,7 +24,7 @@ namespace Tests
         {
             World.Reset("WindowsPlayer");
             Runner.Start("Loading");
-            Assert.True(World.Until(() => "Menu" == World.ActiveScene, 30));
+            Assert.True(World.Answered(() => "Menu" == World.ActiveScene));
         }
 
         [Fact]
@@ -36,7 +36,7 @@ namespace Tests
                 Runner.Start("Loading");
                 float bar = 0;
                 HashSet<string> contents = new HashSet<string>();
-                World.Until(() =>
+                World.Answered(() =>
                 {
                     GameObject slider = GameObject.Find("ProgressBar");
                     if (null != slider)
@@ -45,7 +45,7 @@ namespace Tests
                         contents.Add(GameObject.Find("ProgressContent").GetComponent<Text>().text);
                     }
                     return "Menu" == World.ActiveScene;
-                }, 30);
+                });
 
                 Assert.Equal("Menu", World.ActiveScene);
                 Assert.True(bar > 0.5f);
@@ -59,7 +59,7 @@ namespace Tests
 
                 World.Restart();
                 Runner.Start("Loading");
-                Assert.True(World.Until(() => "Menu" == World.ActiveScene, 30));
+                Assert.True(World.Answered(() => "Menu" == World.ActiveScene));
                 Assert.Equal(sFiles.Length, World.Count("local md5:"));
                 Assert.False(World.Logged("file not exist"));
                 Assert.Equal(written, File.GetLastWriteTimeUtc(Path.Combine(persistent, "menu")));
@@ -71,7 +71,7 @@ namespace Tests
         {
             World.Reset("WindowsPlayer");
             Runner.Start("Loading");
-            Assert.True(World.Until(() => World.Logged("try count is out"), 30));
+            Assert.True(World.Answered(() => World.Logged("try count is out")));
             Assert.True(World.Logged("try again download version file:2"));
             Assert.True(World.Logged("try again download version file:0"));
             Assert.Equal(4, World.Count("load version file error:"));
@@ -90,7 +90,7 @@ namespace Tests
             {
                 World.Reset("Android");
                 Runner.Start("Loading");
-                Assert.True(World.Until(() => World.Logged("Install New Apk Ok"), 30));
+                Assert.True(World.Answered(() => World.Logged("Install New Apk Ok")));
 
                 Assert.True(World.Logged("version current:1.0.0; version server:1.0.1"));
                 Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "pritevo.apk")));
@@ -107,7 +107,7 @@ namespace Tests
             foreach (string game in new[] { "Tetris", "Tank", "Landmine", "Poker" })
             {
                 Runner.Execute("button " + game);
-                Assert.True(World.Until(() => game == World.ActiveScene, 5));
+                Assert.True(World.Answered(() => game == World.ActiveScene));
                 Assert.True(World.Logged("load asset:file:///" + Application.persistentDataPath + "/" + game.ToLower()));
 
                 Runner.Execute("button Menu");
@@ -192,7 +192,7 @@ namespace Tests
             {
                 World.Reset("WindowsPlayer");
                 Runner.Start("Loading");
-                Assert.True(World.Until(() => World.Logged("file not exist:"), 10));
+                Assert.True(World.Answered(() => World.Logged("file not exist:")));
             }
             Assert.True(World.Logged("data content BOM,jump BOM"));
             Assert.False(World.Logged("decode json file failed"));
@@ -205,7 +205,7 @@ namespace Tests
             Runner.Start("Menu");
             ModuleSceneLoader.GetInstance().LoadScene("Tank");
 
-            Assert.True(World.Until(() => World.Logged("file not find:" + Application.persistentDataPath + "/tank\n"), 10));
+            Assert.True(World.Answered(() => World.Logged("file not find:" + Application.persistentDataPath + "/tank\n")));
             Assert.True(World.Logged("file not find:" + Application.persistentDataPath + "/public_asset"));
             Assert.True(World.Logged("file not find:" + Application.persistentDataPath + "/tank_asset"));
         }

@@ -55,6 +55,22 @@ namespace Tests
             return condition();
         }
 
+        /// <summary>
+        /// Runs the runner's frames until the condition holds, for at most that real time: what waits on
+        /// files or the network keeps the clock's pace, not the frames'.
+        /// </summary>
+        public static bool Answered(Func<bool> condition, float seconds = 20)
+        {
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.Elapsed.TotalSeconds > seconds)
+                    return false;
+                Runner.Wait(PlayerLoop.FrameTime);
+            }
+            return true;
+        }
+
         public static string ActiveScene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
         /// <summary>The version host over stubs/www, or over another folder.</summary>

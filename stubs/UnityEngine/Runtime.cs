@@ -8,7 +8,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -292,7 +292,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A GET of an http:// or file:// URL, done in the background.</summary>
+    /// <summary>A GET of an http:// or file:// URL, done on a thread of its own (not the busy thread pool).</summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient sClient = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
@@ -304,7 +304,7 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
-            Task.Run(Fetch);
+            new Thread(Fetch) { IsBackground = true, Name = "www" }.Start();
         }
 
         public string url { get; }
@@ -315,7 +315,7 @@ namespace UnityEngine
         public string error => mError;
         public override bool keepWaiting => !mDone;
 
-        async Task Fetch()
+        void Fetch()
         {
             try
             {
@@ -328,7 +328,7 @@ namespace UnityEngine
                         mError = "Couldn't open file " + path;
                     return;
                 }
-                using (HttpResponseMessage response = await sClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead))
+                using (HttpResponseMessage response = sClient.Send(new HttpRequestMessage(HttpMethod.Get, url), HttpCompletionOption.ResponseHeadersRead))
                 {
                     if (!response.IsSuccessStatusCode)
                     {
@@ -336,12 +336,12 @@ namespace UnityEngine
                         return;
                     }
                     long? length = response.Content.Headers.ContentLength;
-                    using (Stream stream = await response.Content.ReadAsStreamAsync())
+                    using (Stream stream = response.Content.ReadAsStream())
                     using (MemoryStream memory = new MemoryStream())
                     {
                         byte[] buffer = new byte[8192];
                         int read;
-                        while (0 < (read = await stream.ReadAsync(buffer, 0, buffer.Length)))
+                        while (0 < (read = stream.Read(buffer, 0, buffer.Length)))
                         {
                             memory.Write(buffer, 0, read);
                             if (length > 0)
