@@ -22,7 +22,16 @@ public class ModulePlayerTetris : MonoBehaviour
         mUser = mGame.Players[mNumber];
         if (0 < mUser.Speed && 0 < mUser.RateSpeed)
         {
-
+            StartCoroutine(OnFall());
+        }
+    }
+    //自动下落：每 1/(Speed*RateSpeed) 秒下移一行，与摇杆向下相同
+    private System.Collections.IEnumerator OnFall()
+    {
+        while (true)
+        {
+            yield return new WaitForSeconds(1.0f / (mUser.Speed * mUser.RateSpeed));
+            OnMove(mNumber, 0, -1);
         }
     }
 

@@ -69,7 +69,8 @@ namespace Tests
             Swipe(-40, 0);
             Assert.Equal(5, Player.Block.PositionX);
             Swipe(0, -40);
-            Assert.Equal(19, Player.Block.PositionY);
+            // One row by the swipe, two by the fall (at 0.5 s and 1 s).
+            Assert.Equal(17, Player.Block.PositionY);
 
             Runner.Execute("button Rotate");
             Assert.Equal(Shape(new[] { 0, 3 }, new[] { 3, 3 }, new[] { 0, 3 }), Player.Block.Block);
@@ -77,7 +78,8 @@ namespace Tests
             Swipe(0, 40);
             Assert.Equal(3, Board[0][6]);
             Assert.Equal(3, Board[1][5]);
-            Assert.Equal(20, Player.Block.PositionY);
+            // The next piece, one row down by the fall at 2 s.
+            Assert.Equal(19, Player.Block.PositionY);
         }
 
         [Fact]
@@ -89,7 +91,7 @@ namespace Tests
             Swipe(-40, 0);
 
             Assert.Equal(-1, Player.Block.PositionX);
-            Assert.Contains(Runner.Execute("screen"), l => l.Contains("sprite block_1") && l.EndsWith("(2.16, 4.80)"));
+            Assert.Contains(Runner.Execute("screen"), l => l.Contains("sprite block_1") && l.EndsWith("(2.16, 4.56)"));
         }
 
         [Fact]
@@ -142,13 +144,19 @@ namespace Tests
         }
 
         [Fact]
-        public void APieceLocksAtTheFloorAndOnAnotherPiece()
+        public void APieceFallsRowByRowAndLocksAtTheFloorAndOnAnotherPiece()
         {
             Start();
-            Place(Shape(new[] { 2, 2 }, new[] { 2, 2 }), 3, 0);
-            Move(0, -1);
+            Place(Shape(new[] { 2, 2 }, new[] { 2, 2 }), 3, 2);
+            List<List<int>> next = Player.NextBlocks[0].Block;
+            Runner.Execute("wait 0.5");
+            Assert.Equal(1, Player.Block.PositionY);
+            Runner.Execute("wait 0.5");
+            Assert.Equal(0, Player.Block.PositionY);
+            Runner.Execute("wait 0.5");
             Assert.Equal(2, Board[0][3]);
             Assert.Equal(2, Board[1][4]);
+            Assert.Same(next, Player.Block.Block);
             Assert.Equal(20, Player.Block.PositionY);
 
             Place(Shape(new[] { 2, 2 }, new[] { 2, 2 }), 3, 2);
@@ -205,7 +213,8 @@ namespace Tests
             Swipe(-40, -10);
             Assert.Equal(5, Player.Block.PositionX);
             Swipe(10, -40);
-            Assert.Equal(14, Player.Block.PositionY);
+            // One row by the swipe, three by the fall.
+            Assert.Equal(11, Player.Block.PositionY);
             Swipe(-10, 40);
             Assert.Equal(2, Board[0][5]);
         }
