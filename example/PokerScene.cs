@@ -8,7 +8,7 @@ namespace Example
     public static partial class Scenes
     {
         /// <summary>The card game: the model and rules, three seats (yours at the bottom with your
-        /// hand), the play and pass buttons, the result panel and the card prefab.</summary>
+        /// hand), each seat's buttons and timer, the result panel and the card prefab.</summary>
         static void Poker()
         {
             GameObject card = new GameObject("Poker");
@@ -40,9 +40,24 @@ namespace Example
 
             Transform canvas = Canvas();
             MenuButton(canvas);
-            MakeButton("Play", canvas, 250, -60, desktop.OnChuPai);
-            UiButton pass = Ui("Pass", canvas, 350, -60).AddComponent<UiButton>();
-            pass.mEventButtonDown.AddListener(() => pass.OnButtonDown("next_player"));
+            // Each seat's pass button and timer, yours with play and tip (no hint logic): UiUserControl
+            // shows them on that seat's turn. The computers' turns are passed by hand.
+            float[] x = { 350, 300, -300 };
+            float[] y = { -60, 40, 40 };
+            for (int index = 0; index < places.Length; ++index)
+            {
+                UiUserControl control = desktop.mSeats[index].gameObject.AddComponent<UiUserControl>();
+                UiButton pass = Ui("Pass", canvas, x[index], y[index]).AddComponent<UiButton>();
+                pass.gameObject.AddComponent<Image>();
+                pass.mEventButtonDown.AddListener(() => pass.OnButtonDown("next_player"));
+                control.mGiveUp = pass.gameObject;
+                control.mTimer = Label("Timer" + index, canvas, x[index], y[index] + 50);
+                if (0 == index)
+                {
+                    control.mChuPai = MakeButton("Play", canvas, 250, -60, desktop.OnChuPai).gameObject;
+                    control.mTip = MakeButton("Tip", canvas, 150, -60, null).gameObject;
+                }
+            }
 
             ModuleResult result = Ui("Result", canvas).AddComponent<ModuleResult>();
             result.mPanel = Ui("ResultPanel", result.transform, 0, 0, 400, 200);

@@ -37,7 +37,7 @@ namespace Example
             box.mContent = Label("MessageText", box.transform, 0, 40);
             box.mButton1 = MakeButton("Yes", box.transform, -80, -60, null);
             box.mButton2 = MakeButton("No", box.transform, 80, -60, null);
-            UiMessageTip tip = Ui("Tip", messages.transform, 0, -200).AddComponent<UiMessageTip>();
+            UiMessageTip tip = Ui("MessageTip", messages.transform, 0, -200).AddComponent<UiMessageTip>();
             tip.mText = Label("TipText", tip.transform, 0, 0);
 
             if (loading)

@@ -65,32 +65,51 @@ namespace Tests
         public void AValidHandIsPlayedAndAnInvalidOneIsRefused()
         {
             Start();
-            You.Pokers[0].Poker = CodePoker.POKER_SPADE_5;
-            You.Pokers[1].Poker = CodePoker.POKER_HEART_9;
+            CodePoker[] codes = { CodePoker.POKER_SPADE_6, CodePoker.POKER_HEART_5, CodePoker.POKER_CLUB_7, CodePoker.POKER_BOX_3, CodePoker.POKER_BOX_4, CodePoker.POKER_HEART_9 };
+            for (int index = 0; index < codes.Length; ++index)
+                You.Pokers[index].Poker = codes[index];
             ClickCard(0);
-            ClickCard(1);
+            ClickCard(5);
             Runner.Execute("button Play");
             Assert.Equal("出牌不符合规则", Text("TipText"));
             Assert.Equal(16, You.Pokers.Count);
 
-            ClickCard(1);
+            // A straight that lies out of order in the hand: it is played from 3 to 7.
+            ClickCard(5);
+            for (int index = 1; index < 5; ++index)
+                ClickCard(index);
             Runner.Execute("button Play");
-            Assert.Equal(15, You.Pokers.Count);
-            Assert.Equal("%15", Text("Count0"));
-            Assert.Contains("sprite poker_105 ", Screen("(0.00, -0.10)").Single());
+            Assert.Equal(11, You.Pokers.Count);
+            Assert.Equal("%11", Text("Count0"));
+            Assert.Contains("sprite poker_205 ", Screen("(0.00, -0.10)").Single());
             Assert.Same(Model.Players[1], Model.PlayerCurrent);
             Assert.Single(Model.Hands);
         }
 
         [Fact]
-        public void PassingMovesTheTurnRound()
+        public void PassingMovesTheTurnRoundAndOnlyThatSeatShowsItsButtonsAndTimer()
         {
             Start();
+            Assert.Equal("10", Text("Timer0"));
+            Assert.NotNull(GameObject.Find("Play"));
+            Assert.NotNull(GameObject.Find("Tip"));
+
             Runner.Execute("press Pass");
             Assert.Same(Model.Players[1], Model.PlayerCurrent);
+            Assert.Equal(300, GameObject.Find("Pass").transform.position.x);
+            Assert.Null(GameObject.Find("Play"));
+            Assert.Null(GameObject.Find("Tip"));
+            Assert.Null(GameObject.Find("Timer0"));
+            Assert.Null(GameObject.Find("Timer2"));
+            Runner.Execute("wait 3");
+            Assert.Equal("7", Text("Timer1"));
+
             Runner.Execute("press Pass");
             Runner.Execute("press Pass");
             Assert.Same(You, Model.PlayerCurrent);
+            Assert.Equal(350, GameObject.Find("Pass").transform.position.x);
+            Assert.Equal("10", Text("Timer0"));
+            Assert.False(World.Logged("未找到指定的消息:ui_user_"));
         }
 
         [Fact]

@@ -49,6 +49,8 @@ namespace zaldelin.evdaza.www
 
             // 洗牌发牌
             ServiceMessage.GetInstance().Notify("xi_pai");
+            // 第一轮和以后每轮一样开始
+            ServiceMessage.GetInstance().Notify<InfoPlayer>("ui_select_poker_before", mUser);
         }
 
         void OnChangePlayer()
@@ -59,7 +61,7 @@ namespace zaldelin.evdaza.www
         }
 
         /// <summary>
-        /// 出牌: your selected cards, in hand order, on your turn
+        /// 出牌: your selected cards, by ascending number as the rule compares them, on your turn
         /// </summary>
         public void OnChuPai()
         {
@@ -77,6 +79,7 @@ namespace zaldelin.evdaza.www
                     hand.Pokers.Add(poker);
                 }
             }
+            hand.Pokers.Sort((a, b) => InfoPoker.GetNumber(a.Poker).CompareTo(InfoPoker.GetNumber(b.Poker)));
 
             InfoRule rule = new InfoRule();
             rule.Hand = hand;

@@ -32,8 +32,8 @@ namespace zaldelin.evdaza.www
         {
             Vector2 position = Vector2.zero;
             bool bTouch = false;
-            // Mouse positions are mapped to an 8 by 4.8 area centred on the screen, e.g. a click
-            // at the screen centre gives (0, 0).
+            // Mouse and touch positions are mapped to an 8 by 4.8 area centred on the screen, e.g.
+            // a click at the screen centre gives (0, 0).
             if (Input.GetMouseButtonDown(0))
             {
                 // 屏幕尺寸 8.0f x 4.8f
@@ -46,8 +46,9 @@ namespace zaldelin.evdaza.www
             }
             else if (0 < Input.touchCount && TouchPhase.Began == Input.touches[0].phase)
             {
-                // Touch positions stay in raw pixels, unlike the mouse path.
-                position = Input.touches[0].position;
+                // Mapped as the mouse path.
+                Vector2 touch = Input.touches[0].position;
+                position = new Vector2(8f * ((touch.x - Screen.width * 0.5f) / Screen.width), 4.8f * ((touch.y - Screen.height * 0.5f) / Screen.height));
                 bTouch = true;
             }
 

@@ -62,7 +62,8 @@ namespace zaldelin.evdaza.www
                 }
                 InfoPoker poker = player.Pokers[index];
                 child.GetComponent<UiPoker>().SetInfoPoker(poker);
-                child.localPosition = new Vector3(mSpace * (index - 0.5f * (player.Pokers.Count - 1)), poker.bSelect ? mRaise : 0, -0.01f * index);
+                // Earlier cards in front, as ModuleUserTouch gives a click to the first card that holds it.
+                child.localPosition = new Vector3(mSpace * (index - 0.5f * (player.Pokers.Count - 1)), poker.bSelect ? mRaise : 0, 0.01f * index);
             }
         }
     }
