@@ -68,7 +68,8 @@ namespace Example
         }
 
         /// <summary>The tank battle: the desktop, the items, the ground, and the Canvas with the two
-        /// joysticks, the speed button, score, life and power bars, damage numbers and skill icons.</summary>
+        /// joysticks, the speed button, score, life and power bars, damage numbers, skill icons and the
+        /// game-over panel.</summary>
         static void Tank()
         {
             GameObject bullet = new GameObject("Bullet_1");
@@ -103,6 +104,10 @@ namespace Example
             Bar(Ui("Power", canvas, -300, 190).AddComponent<UiPower>(), "Power");
             Ui("HurtDisplay", canvas).AddComponent<UiHurtDisplay>();
             Ui("Skills", canvas, -100, 210).AddComponent<UiSkill>();
+            UiGameOver over = Ui("GameOver", canvas, 0, 0, 300, 200).AddComponent<UiGameOver>();
+            over.mContent = Label("GameOverText", over.transform, 0, 40);
+            MakeButton("OverMenu", over.transform, -80, -60, () => over.OnMenu("Menu"));
+            MakeButton("Replay", over.transform, 80, -60, over.OnReplay);
 
             new GameObject("Desktop").AddComponent<ModuleDesktopTank>();
         }

@@ -145,19 +145,30 @@ namespace Tests
         }
 
         [Fact]
-        public void AComputerHuntsAndDestroysThePlayer()
+        public void AComputerDestroysThePlayerTheRoundEndsWithTheScoreAndReplayStartsAfresh()
         {
             Start();
             HoldStill(User);
             User.transform.position = new Vector3(3, 2.2f, 0);
             Player(User).Life = 10;
+            Player(User).Score = 300;
             GameObject computer = Computer(3, 3);
             computer.GetComponent<ModuleAI>().mSpeed = 0;
             GameObject user = User;
+            InfoPlayer info = Player(user);
 
             Assert.True(World.Until(() => !user, 40));
-            Assert.True(World.Logged("未找到指定的消息:player_dead"));
-            Assert.Equal(0f, GameObject.Find("LifeBar").transform.localScale.x);
+            Assert.Equal(Vector3.zero, GameObject.Find("GameOver").transform.position);
+            Assert.Equal("score:" + info.Score, GameObject.Find("GameOverText").GetComponent<Text>().text);
+            Assert.True(300 <= info.Score);
+            Assert.Empty(Screen("text \"玩家1\""));
+            Assert.EndsWith("scale (0.00, 1.00)", Screen("LifeBar:").Single());
+
+            Runner.Execute("button Replay");
+            Runner.Wait(0.1f);
+            Assert.Equal(100, Player(User).Life);
+            Assert.Single(Screen("text \"玩家1\""));
+            Assert.Equal(9999f, GameObject.Find("GameOver").transform.position.x);
         }
 
         [Fact]

@@ -175,8 +175,9 @@ namespace UnityEngine
         #endregion
 
         #region frame
-        /// <summary>One frame: Start, Update, Invoke, coroutines, tweens, triggers, LateUpdate, posted
-        /// actions, then the destroys and the scene load of the end of the frame.</summary>
+        /// <summary>One frame: Start, Update, Invoke, coroutines, tweens, Start of what they made,
+        /// triggers, LateUpdate, posted actions, then the destroys and the scene load of the end of
+        /// the frame. As in Unity, a new object starts before its first physics step.</summary>
         public static void Frame()
         {
             if (sFrame > 0)
@@ -192,6 +193,7 @@ namespace UnityEngine
             RunInvokes();
             RunCoroutines();
             DG.Tweening.DOTween.Step(FrameTime);
+            RunStarts();
             Physics2D.Step();
             foreach (Behaviour behaviour in sBehaviours.ToArray())
             {
@@ -658,7 +660,7 @@ namespace UnityEngine
 
         #region renderer
         /// <summary>The renderer's stand-in: one line for each thing an active object draws, with
-        /// its world position.</summary>
+        /// its world position, and its scale where that is not 1 (a bar drawn by its scale).</summary>
         public static List<string> Draw()
         {
             List<string> lines = new List<string>();
@@ -667,6 +669,9 @@ namespace UnityEngine
                 if (!go.activeInHierarchy)
                     continue;
                 string where = string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", go.transform.position.x, go.transform.position.y);
+                Vector3 scale = go.transform.localScale;
+                if (1 != scale.x || 1 != scale.y)
+                    where += string.Format(CultureInfo.InvariantCulture, " scale ({0:F2}, {1:F2})", scale.x, scale.y);
                 foreach (Component component in go.mComponents)
                 {
                     string drawn = DrawComponent(component);

@@ -15,6 +15,24 @@ namespace tank.pritevo.evdaza
         // 电脑计数器
         private int mIndex = 1;
 
+        private void OnEnable()
+        {
+            ServiceMessage.GetInstance().AddListener<InfoPlayer>("player_dead", OnPlayerDead);
+        }
+
+        private void OnDisable()
+        {
+            ServiceMessage.GetInstance().RemoveListener<InfoPlayer>("player_dead", OnPlayerDead);
+        }
+
+        /// <summary>
+        /// 玩家死亡: 显示结束面板和积分
+        /// </summary>
+        private void OnPlayerDead(InfoPlayer player)
+        {
+            ServiceMessage.GetInstance().Notify<bool, string>("ui_game_over", false, string.Format("score:{0}", player.Score));
+        }
+
         /// <summary>
         /// Spawns the player at the origin, draws the four map walls, then adds a computer tank
         /// every 2 seconds starting after 2 seconds.

@@ -44,5 +44,11 @@ namespace tank.pritevo.evdaza
         {
             mName.transform.position = transform.position + mOffset;
         }
+
+        // 坦克销毁时名称一起销毁
+        private void OnDestroy()
+        {
+            Destroy(mName);
+        }
     }
 }
