@@ -46,31 +46,13 @@ namespace Example
             UiMessageBoxExit exit = GameObject.Find("Messages").GetComponent<UiMessageBoxExit>();
             MakeButton("Exit", canvas, 200, -120, exit.OnClick);
 
-            // AnySDK: sign-in, pay, ads and share
+            // AnySDK: sign-in, pay, ads and share (the card game has its own IAP pair)
             ModuleAnysdk anysdk = new GameObject("Anysdk").AddComponent<ModuleAnysdk>();
             MakeButton("Login", canvas, -300, -200, () => anysdk.Login());
             MakeButton("Logout", canvas, -200, -200, anysdk.Logout);
             MakeButton("Pay", canvas, -100, -200, anysdk.payForProduct);
             MakeButton("ShowAds", canvas, 0, -200, anysdk.ShowAds);
             MakeButton("HideAds", canvas, 100, -200, anysdk.HideAds);
-
-            Button buy = MakeButton("Buy", canvas, 200, -200, null);
-            UiAnySdkIap iap = buy.gameObject.AddComponent<UiAnySdkIap>();
-            iap.mProductId = "1";
-            iap.mProductName = "10元宝";
-            iap.mProductPrice = "1";
-            iap.mCoinName = "元宝";
-            iap.mCoinRate = "10";
-            iap.mRoleId = "123456";
-            iap.mRoleName = "test";
-            iap.mRoleGrade = "1";
-            iap.mRoleBalance = "1";
-            iap.mVipLevel = "1";
-            iap.mPartyName = "test";
-            iap.mServerName = "test";
-            iap.mEXT = "test";
-            iap.mModuleAnySdkIap = new GameObject("AnySdkIap", typeof(ModuleAnySdkIap));
-            buy.onClick.AddListener(iap.OnClick);
 
             Button share = MakeButton("Share", canvas, 300, -200, null);
             share.onClick.AddListener(share.gameObject.AddComponent<UiAnySdkShare>().OnClick);

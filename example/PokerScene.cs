@@ -8,7 +8,7 @@ namespace Example
     public static partial class Scenes
     {
         /// <summary>The card game: the model and rules, three seats (yours at the bottom with your
-        /// hand), each seat's buttons and timer, the result panel and the card prefab.</summary>
+        /// hand), each seat's buttons and timer, Buy, the result panel and the card prefab.</summary>
         static void Poker()
         {
             GameObject card = new GameObject("Poker");
@@ -58,6 +58,25 @@ namespace Example
                     control.mTip = MakeButton("Tip", canvas, 150, -60, null).gameObject;
                 }
             }
+
+            // The card game's IAP pair: Buy through ModuleAnySdkIap, which takes AnySDKIAP's listener.
+            Button buy = MakeButton("Buy", canvas, -300, -200, null);
+            UiAnySdkIap iap = buy.gameObject.AddComponent<UiAnySdkIap>();
+            iap.mProductId = "1";
+            iap.mProductName = "10元宝";
+            iap.mProductPrice = "1";
+            iap.mCoinName = "元宝";
+            iap.mCoinRate = "10";
+            iap.mRoleId = "123456";
+            iap.mRoleName = "test";
+            iap.mRoleGrade = "1";
+            iap.mRoleBalance = "1";
+            iap.mVipLevel = "1";
+            iap.mPartyName = "test";
+            iap.mServerName = "test";
+            iap.mEXT = "test";
+            iap.mModuleAnySdkIap = new GameObject("AnySdkIap", typeof(ModuleAnySdkIap));
+            buy.onClick.AddListener(iap.OnClick);
 
             ModuleResult result = Ui("Result", canvas).AddComponent<ModuleResult>();
             result.mPanel = Ui("ResultPanel", result.transform, 0, 0, 400, 200);

@@ -2,7 +2,8 @@
  * Routes named events between scripts that never reference each other: listeners register a
  * delegate under a string, and senders invoke every delegate stored under that string at once, one
  * frame later, or after a delay. All listeners live in one dictionary keyed by name, and each
- * value is a List of exactly one delegate type, fixed by the first AddListener for that name. Add,
+ * value is a List of exactly one delegate type, fixed by the first AddListener for that name until
+ * its last listener is removed, which drops the name. Add,
  * Remove and Notify must use the same type arguments as that first registration, otherwise the
  * cast to the list type fails and the call only logs an error. Callers reach the component through
  * GetInstance, so its Awake has to run before any OnEnable that registers a listener.
@@ -19,9 +20,9 @@ public class ServiceMessage : MonoBehaviour {
 	static ServiceMessage sInstance = null;
 	/// <summary>
 	/// Values are stored as object so one dictionary can hold lists of Action, Action&lt;T1&gt; and
-	/// so on; the real list type is recovered with an as cast on every access. Keys are never
-	/// removed, so a name whose listeners were all removed keeps an empty list and Notify on it
-	/// silently does nothing.
+	/// so on; the real list type is recovered with an as cast on every access. A name is removed
+	/// with its last listener, so the next scene's AddListener fixes its own type, and Notify on
+	/// it logs that the name is not found.
 	/// </summary>
 	Dictionary<string, object> mMapAction = new Dictionary<string, object>();
 
@@ -325,6 +326,7 @@ public class ServiceMessage : MonoBehaviour {
 		for (int i = 0; i < list.Count; ++i) {
 			if (list [i] == action) {
 				list.RemoveAt (i);
+				if (0 == list.Count) { mMapAction.Remove (name); }
 				return true;
 			}
 		}
@@ -349,6 +351,7 @@ public class ServiceMessage : MonoBehaviour {
 		for (int i = 0; i < list.Count; ++i) {
 			if (list [i] == action) {
 				list.RemoveAt (i);
+				if (0 == list.Count) { mMapAction.Remove (name); }
 				return true;
 			}
 		}
@@ -373,6 +376,7 @@ public class ServiceMessage : MonoBehaviour {
 		for (int i = 0; i < list.Count; ++i) {
 			if (list [i] == action) {
 				list.RemoveAt (i);
+				if (0 == list.Count) { mMapAction.Remove (name); }
 				return true;
 			}
 		}
@@ -397,6 +401,7 @@ public class ServiceMessage : MonoBehaviour {
 		for (int i = 0; i < list.Count; ++i) {
 			if (list [i] == action) {
 				list.RemoveAt (i);
+				if (0 == list.Count) { mMapAction.Remove (name); }
 				return true;
 			}
 		}

@@ -7,7 +7,8 @@ using zaldelin.evdaza.www;
 namespace Tests
 {
     /// <summary>
-    /// AnySDK's buttons in Menu against the stand-in, then the paths the stand-in never takes.
+    /// AnySDK's buttons in Menu and the card game's Buy against the stand-in, then the paths the
+    /// stand-in never takes.
     /// </summary>
     public class AnySdkTests
     {
@@ -33,14 +34,20 @@ namespace Tests
         }
 
         [Fact]
-        public void BothPayButtonsAreAnsweredUnpaid()
+        public void MenusPayIsAnsweredToModuleAnysdkAndTheCardGamesBuyToItsIapBothUnpaid()
         {
             Menu();
             Runner.Execute("button Pay");
+            Runner.Wait(0.1f);
+            Assert.True(World.Logged("OnIapCall:{\"code\":\"1\",\"msg\":\"unpaid"));
+            Assert.False(World.Logged("CallIap("));
+
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Poker");
+            Runner.Wait(0.1f);
             Runner.Execute("button Buy");
             Runner.Wait(0.1f);
-
-            Assert.Equal(2, World.Count("{\"code\":\"1\",\"msg\":\"unpaid"));
+            Assert.True(World.Logged("CallIap({\"code\":\"1\",\"msg\":\"unpaid"));
+            Assert.Equal(1, World.Count("OnIapCall:"));
             Assert.False(World.Logged("支付返回代码"));
         }
 
@@ -69,7 +76,8 @@ namespace Tests
         [Fact]
         public void APaidAnswerReachesTheBuyButtonOnceAndClearsTheCallback()
         {
-            Menu();
+            World.Reset();
+            Runner.Start("Poker");
             Runner.Execute("button Buy");
             ModuleAnySdkIap iap = GameObject.Find("AnySdkIap").GetComponent<ModuleAnySdkIap>();
             MethodInfo callIap = typeof(ModuleAnySdkIap).GetMethod("CallIap", BindingFlags.Instance | BindingFlags.NonPublic);

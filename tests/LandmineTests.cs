@@ -19,7 +19,8 @@ namespace Tests
     /// </summary>
     public class LandmineTests
     {
-        static Servers Enter(int seed)
+        /// <summary>Loading, Menu, then Landmine; after a visit to another game first, if one is named.</summary>
+        static Servers Enter(int seed, string before = null)
         {
             Servers servers = new Servers(seed);
             using (World.VersionHost())
@@ -27,6 +28,13 @@ namespace Tests
                 World.Reset("WindowsPlayer");
                 Runner.Start("Loading");
                 Assert.True(World.Answered(() => "Menu" == World.ActiveScene && World.Logged("login type:")));
+            }
+            if (null != before)
+            {
+                Runner.Execute("button " + before);
+                Assert.True(World.Answered(() => before == World.ActiveScene));
+                Runner.Execute("button Menu");
+                Runner.Wait(0.1f);
             }
             Runner.Execute("button Landmine");
             Assert.True(World.Answered(() => 81 == Screen("sprite block_").Count));
@@ -75,9 +83,9 @@ namespace Tests
         }
 
         [Fact]
-        public void TheBoardTimerScoreAndRankingAreShown()
+        public void TheBoardTimerScoreAndRankingAreShownAfterTetris()
         {
-            using (Enter(1))
+            using (Enter(1, "Tetris"))
             {
                 Assert.Equal(81, Screen("sprite block_11").Count);
                 Runner.Wait(2.1f);
@@ -110,6 +118,12 @@ namespace Tests
                 Board board = servers.Boards.Values.Single();
                 Runner.Execute("button Tool");
                 Assert.Single(Screen("Tool: image tool_normal_flag"));
+
+                // Beside the board, 27 px left of cell (0, 3) and below cell (0, 0): nothing is flagged.
+                Runner.Execute("click 229 208");
+                Runner.Execute("click 272 69");
+                Runner.Wait(0.1f);
+                Assert.Empty(Screen("sprite block_21 "));
 
                 Click(0, 0);
                 Assert.Contains("sprite block_21 ", Drawn(0, 0));

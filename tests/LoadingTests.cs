@@ -211,6 +211,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ABundleThatCannotBeReadIsLoggedAndMenuStays()
+        {
+            World.Reset();
+            Runner.Start("Menu");
+            foreach (string file in new[] { "public_asset", "tetris_asset" })
+                File.Copy(Path.Combine(World.Www, "pritevo/files", file), Path.Combine(Application.persistentDataPath, file));
+            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "tetris"), new byte[13]);
+
+            Runner.Execute("button Tetris");
+            Assert.True(World.Answered(() => World.Logged("CryptographicException")));
+            Runner.Wait(0.1f);
+            Assert.Equal("Menu", World.ActiveScene);
+        }
+
+        [Fact]
         public void ModuleDataWritesAndReadsAValueBack()
         {
             World.Reset();

@@ -49,6 +49,8 @@ namespace UnityEngine
             public double Until;
             public int MinFrame;
             public Coroutine Handle = new Coroutine();
+            /// <summary>It threw: it ends, and a coroutine waiting on it never goes on, as in Unity.</summary>
+            public bool Failed;
         }
 
         class InvokeState
@@ -374,7 +376,7 @@ namespace UnityEngine
         {
             CoroutineState state = new CoroutineState { Owner = owner, Routine = routine };
             Step(state);
-            if (!state.Handle.mDone)
+            if (!state.Handle.mDone && !state.Failed)
                 sCoroutines.Add(state);
             return state.Handle;
         }
@@ -392,7 +394,7 @@ namespace UnityEngine
             catch (Exception e)
             {
                 Debug.LogException(e);
-                state.Handle.mDone = true;
+                state.Failed = true;
                 return;
             }
             object wait = state.Routine.Current;
@@ -435,7 +437,7 @@ namespace UnityEngine
                 if (Ready(state))
                     Step(state);
             }
-            sCoroutines.RemoveAll(s => s.Handle.mDone);
+            sCoroutines.RemoveAll(s => s.Handle.mDone || s.Failed);
         }
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)

@@ -199,11 +199,10 @@ namespace landmine.pritevo.evdaza
                     }
                     Vector2 touch = Input.touches[0].position;
                     touch = Camera.main.ScreenToWorldPoint(touch);
-                    // A cast to int rounds toward zero, so a point just left of or below the
-                    // origin falls into cell 0. The ContainsKey check limits input to cells that
-                    // exist.
-                    int x = (int)((touch.x - transform.position.x) / mStep);
-                    int y = (int)((touch.y - transform.position.y) / mStep);
+                    // The floor gives a point left of or below the origin a negative cell, which is
+                    // ignored. The ContainsKey check limits input to cells that exist.
+                    int x = (int)Mathf.Floor((touch.x - transform.position.x) / mStep);
+                    int y = (int)Mathf.Floor((touch.y - transform.position.y) / mStep);
                     Debug.Log("touch position: [" + Input.touches[0].position.x + "," + Input.touches[0].position.y + "] => [" + x + "," + y + "]");
 
                     if (0 <= x && 0 <= y && mLandmine.ContainsKey(ToIndex(x, y)))
@@ -227,8 +226,8 @@ namespace landmine.pritevo.evdaza
                 }
                 Vector3 mouse = Input.mousePosition;
                 mouse = Camera.main.ScreenToWorldPoint(mouse);
-                int x = (int)((mouse.x - transform.position.x) / mStep);
-                int y = (int)((mouse.y - transform.position.y) / mStep);
+                int x = (int)Mathf.Floor((mouse.x - transform.position.x) / mStep);
+                int y = (int)Mathf.Floor((mouse.y - transform.position.y) / mStep);
                 Debug.Log("mouse position: [" + mouse.x + "," + mouse.y + " => [" + x + "," + y + "]");
 
                 if (0 <= x && 0 <= y && mLandmine.ContainsKey(ToIndex(x, y)))
