@@ -41,7 +41,7 @@ namespace Tests
             Start();
 
             Assert.All(Model.Players, p => Assert.Equal(16, p.Pokers.Count));
-            Assert.Equal(new[] { "%16", "%16", "%16" }, new[] { Text("Count0"), Text("Count1"), Text("Count2") });
+            Assert.Equal(new[] { "16", "16", "16" }, new[] { Text("Count0"), Text("Count1"), Text("Count2") });
             Assert.Equal(16, Screen("sprite poker_").Count);
             Assert.Equal(You.Pokers.Select(p => "sprite poker_" + (int)p.Poker + " "), Screen("sprite poker_").Select(l => l.Substring(l.IndexOf("sprite"), l.IndexOf(" alpha") - l.IndexOf("sprite") + 1)));
         }
@@ -80,7 +80,7 @@ namespace Tests
                 ClickCard(index);
             Runner.Execute("button Play");
             Assert.Equal(11, You.Pokers.Count);
-            Assert.Equal("%11", Text("Count0"));
+            Assert.Equal("11", Text("Count0"));
             Assert.Contains("sprite poker_205 ", Screen("(0.00, -0.10)").Single());
             Assert.Same(Model.Players[1], Model.PlayerCurrent);
             Assert.Single(Model.Hands);

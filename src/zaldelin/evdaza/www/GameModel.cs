@@ -80,7 +80,7 @@ namespace zaldelin.evdaza.www
             sInstance = this;
         }
 
-        public void OnDestory()
+        public void OnDestroy()
         {
             sInstance = null;
         }

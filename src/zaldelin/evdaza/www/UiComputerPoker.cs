@@ -108,7 +108,7 @@ namespace zaldelin.evdaza.www
         /// <param name="count">牌数</param>
         void SetPokerCount(int count)
         {
-            mPokerCount.text = string.Format("%{0}", count);
+            mPokerCount.text = string.Format("{0}", count);
         }
     }
 }
