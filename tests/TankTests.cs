@@ -172,7 +172,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AHitFromTheSameCampTakesNoLife()
+        public void AHitFromTheSameCampTakesNoLifeAndLeavesTheTank()
         {
             Start();
             GameObject computer = Computer(5, 5);
@@ -181,8 +181,31 @@ namespace Tests
             int life = Player(computer).Life;
 
             computer.GetComponent<ModuleHurt>().OnHurt(new InfoHurt { Hurt = 5, PlayerObject = other });
+            ModuleProxyHurt proxy = computer.AddComponent<ModuleProxyHurt>();
+            Runner.Wait(0.02f);
+            proxy.OnProxy(new InfoHurt { Hurt = 5, PlayerObject = other });
+            Runner.Wait(0.02f);
 
             Assert.Equal(life, Player(computer).Life);
+            Assert.True(computer);
+        }
+
+        [Fact]
+        public void AComputerGunCalledAgainInsideItsIntervalFiresOnce()
+        {
+            Start();
+            GameObject computer = Computer(5, 5);
+            ModuleGunComputer gun = computer.transform.GetChild(0).GetComponent<ModuleGunComputer>();
+            int shots = 0;
+            Runner.Wait(0.02f);
+            computer.transform.GetChild(0).GetComponent<ModuleProxyBuffer>().AddProxy(o => ++shots);
+
+            gun.Fire(Vector2.up);
+            gun.Fire(new Vector2(-1, 0));
+            gun.Fire(Vector2.up);
+            Runner.Wait(3.5f);
+
+            Assert.Equal(1, shots);
         }
 
         [Fact]
@@ -229,6 +252,22 @@ namespace Tests
             Object.Destroy(faster);
             Runner.Wait(0.02f);
             Assert.Equal(1f, move.SpeedRate);
+
+            // A second slow stops the first, so the two do not add up.
+            User.AddComponent<ModuleSkillMoveSlow>().Item = new InfoItem { Id = 201, Template = new ItemTemplate { Id = 4 }, Time = 5f };
+            Runner.Wait(0.1f);
+            User.AddComponent<ModuleSkillMoveSlow>().Item = new InfoItem { Id = 202, Template = new ItemTemplate { Id = 4 }, Time = 5f };
+            Runner.Wait(0.1f);
+            Assert.Equal(0.6f, move.SpeedRate, 3);
+
+            // The shell swap gives the gun its normal shell back.
+            ModuleProxyBullet swap = User.AddComponent<ModuleProxyBullet>();
+            swap.mPath = "Prefabs/Bullet_2";
+            swap.mTime = 1f;
+            Runner.Wait(0.1f);
+            Assert.Same(Resources.Load<GameObject>("Prefabs/Bullet_2"), gun.Bullet);
+            Runner.Wait(1f);
+            Assert.Same(Resources.Load<GameObject>("Prefabs/Bullet_1"), gun.Bullet);
         }
 
         [Fact]
@@ -236,6 +275,10 @@ namespace Tests
         {
             Start();
             Transform skills = GameObject.Find("Skills").transform;
+            // Hidden and shown again, the icons still count down.
+            skills.gameObject.SetActive(false);
+            Runner.Wait(0.1f);
+            skills.gameObject.SetActive(true);
             InfoItem first = new InfoItem { Id = 101, Template = new ItemTemplate { Id = 1 }, Time = 1f };
             InfoItem second = new InfoItem { Id = 102, Template = new ItemTemplate { Id = 2 }, Time = 5f };
             ServiceMessage.GetInstance().Notify<InfoItem>("ui_skill_add", first);

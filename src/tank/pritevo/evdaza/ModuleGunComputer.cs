@@ -60,8 +60,9 @@ namespace tank.pritevo.evdaza
             }
             else
             {
-                // Every early call queues another Invoke, so several calls inside one interval can
-                // queue several shots.
+                // A shot already queued is replaced, so several calls inside one interval queue
+                // one shot.
+                CancelInvoke("FireBullet");
                 Invoke("FireBullet", (mSpeed / FireRate) - (_time - mTime));
             }
         }

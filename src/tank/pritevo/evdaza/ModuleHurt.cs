@@ -72,11 +72,9 @@ namespace tank.pritevo.evdaza
             if (null != info.PlayerObject)
             {
                 InfoPlayer player = info.PlayerObject.GetComponent<ModulePlayer>().Player;
-                // Camps with the same Camp/100 are one side; a same-side hit destroys this object
-                // and skips the damage.
+                // Camps with the same Camp/100 are one side; a same-side hit is ignored.
                 if(player.Camp/100 == mPlayer.Camp/100)
                 {
-                    Destroy(gameObject);
                     return;
                 }
             }

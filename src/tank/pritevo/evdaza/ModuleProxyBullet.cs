@@ -18,8 +18,8 @@ namespace tank.pritevo.evdaza
         }
 
         /// <summary>
-        /// Swaps the gun's shell prefab for mTime seconds, then loads the Prefabs/Bullet path given
-        /// here.
+        /// Swaps the gun's shell prefab for mTime seconds, then restores Prefabs/Bullet_1, as
+        /// ModuleSkillBullet does.
         /// </summary>
         private IEnumerator Skill()
         {
@@ -31,15 +31,15 @@ namespace tank.pritevo.evdaza
                     var iGun = moduleTank.GetGun().GetComponent<IModuleGun>();
                     if(iGun!=null)
                     {
-                        // Runs on the object that holds this component.
+                        // Removes an earlier ModuleProxyBullet on the same object, not this one.
                         var moduleBullet = GetComponent<ModuleProxyBullet>();
-                        if(null != moduleBullet) {
+                        if(null != moduleBullet && this != moduleBullet) {
                             Destroy(moduleBullet);
                         }
 
                         iGun.Bullet = Resources.Load<GameObject>(mPath);
                         yield return new WaitForSeconds(mTime);
-                        iGun.Bullet = Resources.Load<GameObject>("/Prefabs/Bullet");
+                        iGun.Bullet = Resources.Load<GameObject>("Prefabs/Bullet_1");
                     }
                 }
             }

@@ -36,9 +36,9 @@ namespace tank.pritevo.evdaza
         {
             // info.PlayerObject must be set; unlike ModuleHurt, there is no null check here.
             InfoPlayer player = info.PlayerObject.GetComponent<ModulePlayer>().Player;
+            // 同阵营的攻击忽略
             if(player.Camp/100 == mPlayer.Camp/100)
             {
-                Destroy(gameObject);
                 return;
             }
 

@@ -14,16 +14,17 @@ namespace tank.pritevo.evdaza
         private void Start()
         {
             mTimeStart = Time.time;
-            // Looks for another slow on the same object; its elapsed time is added here and its
-            // icon removed.
+            // Looks for another slow on the same object; its elapsed time is added here, its icon
+            // removed and the slow itself stopped.
             ModuleSkillMoveSlow skill = GetComponent<ModuleSkillMoveSlow>();
-            if (null != skill)
+            if (null != skill && this != skill)
             {
                 // Example: an existing slow began at 5s and this one starts at 7s, so 2s is added
                 // to this Item.Time.
                 Item.Time += Time.time - skill.mTimeStart;
 
                 ServiceMessage.GetInstance().Notify<InfoItem>("ui_skill_remove", skill.Item);
+                Destroy(skill);
             }
 
             StartCoroutine(Skill());

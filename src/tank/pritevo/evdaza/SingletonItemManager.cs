@@ -160,7 +160,7 @@ namespace tank.pritevo.evdaza
             });
         }
 
-        public void OnDestory()
+        public void OnDestroy()
         {
             sInstance = null;
         }

@@ -31,17 +31,14 @@ namespace tank.pritevo.evdaza
         {
             ServiceMessage.GetInstance().AddListener<InfoItem>("ui_skill_add", OnSkillAdd);
             ServiceMessage.GetInstance().AddListener<InfoItem>("ui_skill_remove", OnSkillRemove);
+            // 失活时协程停止，重新激活时再启动
+            StartCoroutine(SkillDisplay());
         }
 
         void OnDisable()
         {
             ServiceMessage.GetInstance().RemoveListener<InfoItem>("ui_skill_add", OnSkillAdd);
             ServiceMessage.GetInstance().RemoveListener<InfoItem>("ui_skill_remove", OnSkillRemove);
-        }
-
-        void Start()
-        {
-            StartCoroutine(SkillDisplay());
         }
 
         /// <summary>
@@ -77,8 +74,8 @@ namespace tank.pritevo.evdaza
             skillCreate.mSkill.SetNativeSize();
             skillCreate.mSkill.type = Image.Type.Filled;
             skillCreate.mSkill.fillMethod = Image.FillMethod.Vertical;
-            // Fill origin 2 is Top for a vertical fill.
-            skillCreate.mSkill.fillOrigin = 2;
+            // Fill origin 1 is Top for a vertical fill.
+            skillCreate.mSkill.fillOrigin = 1;
             skillCreate.mSkill.fillAmount = 1;
             skillCreate.mSkill.fillClockwise = false;
             skillCreate.Node.SetActive(false);
