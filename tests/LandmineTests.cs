@@ -130,6 +130,12 @@ namespace Tests
                 Click(0, 0);
                 Assert.Contains("sprite block_11 ", Drawn(0, 0));
                 Assert.Equal(Board.LANDMINE_BLOCK, board.Cell(0, 0));
+
+                // A touch that went to the tool button lying over cell (0, 0) flags nothing.
+                Input.HostTouch(new Vector2(272, 112), TouchPhase.Ended);
+                UnityEngine.EventSystems.EventSystem.current.HostPointerOverUi(0);
+                Runner.Wait(0.1f);
+                Assert.Contains("sprite block_11 ", Drawn(0, 0));
             }
         }
 

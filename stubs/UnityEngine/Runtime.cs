@@ -127,6 +127,7 @@ namespace UnityEngine
     {
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
+        public int fingerId { get; set; }
     }
 
     /// <summary>Device input of the current frame; the host sets it before a frame and it is cleared
@@ -168,7 +169,7 @@ namespace UnityEngine
             Array.Clear(sMouseDown, 0, sMouseDown.Length);
             Array.Clear(sMouseUp, 0, sMouseUp.Length);
             sTouches = new Touch[0];
-            EventSystems.EventSystem.current.mPointerOverUi = false;
+            EventSystems.EventSystem.current.mPointersOverUi.Clear();
         }
         #endregion
     }

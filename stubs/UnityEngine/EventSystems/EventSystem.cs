@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.EventSystems: the pointer handler interfaces, PointerEventData, and
-// EventSystem.current, whose IsPointerOverGameObject is true in a frame whose pointer went to a UI
-// object (the host marks it).
+// EventSystem.current, whose IsPointerOverGameObject is true in a frame whose pointer (the mouse,
+// or a touch by its fingerId) went to a UI object (the host marks it).
 namespace UnityEngine.EventSystems
 {
     public interface IEventSystemHandler { }
@@ -20,13 +20,16 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem
     {
-        internal bool mPointerOverUi;
+        internal readonly System.Collections.Generic.HashSet<int> mPointersOverUi = new System.Collections.Generic.HashSet<int>();
 
         public static EventSystem current { get; } = new EventSystem();
 
-        public bool IsPointerOverGameObject() => mPointerOverUi;
+        /// <summary>The mouse pointer, as in Unity.</summary>
+        public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
 
-        /// <summary>The host marks a frame whose pointer went to a UI object.</summary>
-        public void HostPointerOverUi() => mPointerOverUi = true;
+        public bool IsPointerOverGameObject(int pointerId) => mPointersOverUi.Contains(pointerId);
+
+        /// <summary>The host marks a frame whose pointer (the mouse, -1, or a touch's fingerId) went to a UI object.</summary>
+        public void HostPointerOverUi(int pointerId = -1) => mPointersOverUi.Add(pointerId);
     }
 }

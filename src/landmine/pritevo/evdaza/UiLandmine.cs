@@ -177,8 +177,8 @@ namespace landmine.pritevo.evdaza
             if (1 <= Input.touchCount)
             {
                 // Touches that start over a UI element are ignored, so presses on the tool button
-                // do not dig the board.
-                if (EventSystem.current.IsPointerOverGameObject())
+                // do not dig the board. A touch is asked about by its finger, not as the mouse.
+                if (EventSystem.current.IsPointerOverGameObject(Input.touches[0].fingerId))
                 {
                     return;
                 }
@@ -193,7 +193,7 @@ namespace landmine.pritevo.evdaza
                 }
                 else if (Input.touches[0].phase == TouchPhase.Ended)
                 {
-                    if (EventSystem.current.IsPointerOverGameObject())
+                    if (EventSystem.current.IsPointerOverGameObject(Input.touches[0].fingerId))
                     {
                         return;
                     }
