@@ -51,7 +51,7 @@ public static class ExtendSimpleJson
 
         object ret = null;
         int outInt = -1;
-        if (null == json || false == json.TryGetValue (name, out ret) ||
+        if (null == json || false == json.TryGetValue (name, out ret) || null == ret ||
             false == int.TryParse (ret.ToString (), out outInt)) {
             return null;
         }
@@ -67,7 +67,7 @@ public static class ExtendSimpleJson
 
         object ret = null;
         float outFloat = -1.0f;
-        if (null == json || false == json.TryGetValue (name, out ret) ||
+        if (null == json || false == json.TryGetValue (name, out ret) || null == ret ||
             false == float.TryParse (ret.ToString (), out outFloat)) {
             return null;
         }
@@ -81,7 +81,7 @@ public static class ExtendSimpleJson
     public static string GetString (this JsonObject json, string name)
     {
         object ret = null;
-        if (null == json || false == json.TryGetValue (name, out ret)) {
+        if (null == json || false == json.TryGetValue (name, out ret) || null == ret) {
             return null;
         }
         // Any value that is not a string comes back in its ToString form, so the number 7 is
@@ -140,7 +140,7 @@ public static class ExtendSimpleJson
     public static bool TryGetInt (this JsonObject json, string name, out int outData)
     {
         object ret = null;
-        if (null == json || false == json.TryGetValue (name, out ret) ||
+        if (null == json || false == json.TryGetValue (name, out ret) || null == ret ||
             false == int.TryParse (ret.ToString (), out outData)) {
             // Every failure path, a missing key included, leaves outData at -1, replacing the 0
             // that a failed TryParse writes.
@@ -157,7 +157,7 @@ public static class ExtendSimpleJson
     public static bool TryGetFloat (this JsonObject json, string name, out float outData)
     {
         object ret = null;
-        if (null == json || false == json.TryGetValue (name, out ret) ||
+        if (null == json || false == json.TryGetValue (name, out ret) || null == ret ||
             false == float.TryParse (ret.ToString (), out outData)) {
             outData = -1.0f;
             return false;
@@ -172,11 +172,12 @@ public static class ExtendSimpleJson
     public static bool TryGetString (this JsonObject json, string name, out string outData)
     {
         object ret = null;
-        if (null == json || false == json.TryGetValue (name, out ret)) {
+        if (null == json || false == json.TryGetValue (name, out ret) || null == ret) {
             outData = null;
             return false;
         }
-        // A key that is present always counts as success, whatever type its value has.
+        // A key that is present counts as success, whatever type its value has, unless it holds
+        // null.
         outData = ret.ToString ();
         return true;
     }

@@ -125,6 +125,7 @@ public class ModuleHotUpdate : MonoBehaviour
                     Debug.LogWarning(string.Format("file not exist:{0};  remote md5:{1}", fileName, infoFile.Md5));
                 }
 
+                infoFile.LocalPath = fileName;
                 mFileMap.Add(infoFile);
             }
 
@@ -164,19 +165,22 @@ public class ModuleHotUpdate : MonoBehaviour
         {
             foreach (var pair in mSouceMap)
             {
-                foreach (var file in mFileMap)
+                foreach (var file in mFileMap.ToArray())
                 {
                     WWW w = new WWW(pair.Value + file.Path);
                     ServiceMessage.GetInstance().Notify<string>("ui_progress_content", string.Format("下载资源文件：{0}", file.Name));
-                    //显示进度，剩下的百分比都是它的；
+                    //显示进度，剩下的百分比由还没下完的文件平分；
 
-                    yield return StartCoroutine(DisplayProgress(w, 100-mProgress));
-                    if (w.isDone)
+                    yield return StartCoroutine(DisplayProgress(w, mProgress + (100 - mProgress) / mFileMap.Count));
+                    //下载失败或md5不符的不保存，留给下一个源；保存过的不再下载
+                    if (w.isDone && null == w.error && file.Md5 == calMd5FromData(w.bytes))
                     {
                         byte[] byteRawData = w.bytes;
                         int length = byteRawData.Length;
-                        SaveFile(Application.persistentDataPath + "/" + file.Name, byteRawData, length);
+                        SaveFile(file.LocalPath, byteRawData, length);
+                        mFileMap.Remove(file);
                     }
+                    w.Dispose();
                 }
 
             }
@@ -242,6 +246,7 @@ public class ModuleHotUpdate : MonoBehaviour
             if (w.error != null)
             {
                 Debug.LogError("load version file error:" + w.error);
+                w.Dispose();
                 mCountTry--;
                 if (0 <= mCountTry)
                 {
@@ -251,6 +256,7 @@ public class ModuleHotUpdate : MonoBehaviour
                 else
                 {
                     Debug.LogError("try count is out");
+                    yield return StartCoroutine(LoadFile()); //用本地文件进入场景
                 }
                 yield break;
             }
@@ -274,14 +280,13 @@ public class ModuleHotUpdate : MonoBehaviour
             if (null == json)
             {
                 Debug.LogError("decode json file failed");
+                yield return StartCoroutine(LoadFile()); //用本地文件进入场景
             }
             //更新应用
             else if (!UpdateApp(json))
             {
-                if (UpdateFile(json))
-                {
-                    yield return StartCoroutine(LoadFile()); //进度100
-                }
+                UpdateFile(json); //没有文件列表时也用本地文件进入场景
+                yield return StartCoroutine(LoadFile()); //进度100
             }
 
         }
@@ -403,14 +408,16 @@ public class ModuleHotUpdate : MonoBehaviour
 
             //显示进度，剩下的百分比都是它的；,下完了还有下面的工作
             yield return StartCoroutine(DisplayProgress(w, mProgress+point));
-            if (w.isDone)
+            if (w.isDone && null == w.error)
             {
                 byte[] byteRawData = w.bytes;
                 int length = byteRawData.Length;
                 SaveFile(pathLocal, byteRawData, length);
                 bSuccess = true;
+                w.Dispose();
                 break;
             }
+            w.Dispose();
         }
 
         if (!bSuccess)
@@ -433,7 +440,7 @@ public class ModuleHotUpdate : MonoBehaviour
 
         }
 
-        if (!InstallAppOnAndroid(pathLocal, false) && !InstallAppOnAndroid(pathLocal, true))
+        if (bSuccess && !InstallAppOnAndroid(pathLocal, false) && !InstallAppOnAndroid(pathLocal, true))
             Debug.LogError("install apk failed:" + pathLocal);
     }
 

@@ -270,6 +270,8 @@ public class ModulePlayerTetris : MonoBehaviour
     }
     private bool MergeBlock(int baseX, int baseY, List<List<int>> block)
     {
+        // 先整体检查，重叠时一格也不写
+        if (IsCollision(baseX, baseY, block)) { return false; }
         int bx = 0;
         int by = 0;
         for (int tx = 0; tx < block.Count; ++tx)

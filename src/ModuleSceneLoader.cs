@@ -70,7 +70,7 @@ public class ModuleSceneLoader : MonoBehaviour
         if (!File.Exists(path))
         {
             Debug.LogError("file not find:" + path);
-            yield return null;
+            yield break;
         }
         path = "file:///" + path;
         Debug.Log("load asset:" + path);
@@ -90,7 +90,7 @@ public class ModuleSceneLoader : MonoBehaviour
         if (!File.Exists(path))
         {
             Debug.LogError("file not find:" + path);
-            yield return null;
+            yield break;
         }
         path = "file:///" + path;
         Debug.Log("load asset:" + path);
@@ -100,6 +100,10 @@ public class ModuleSceneLoader : MonoBehaviour
         {
             byte[] byteRawData = DecryptData(w.bytes, mDESKey, mDESKey);
             Debug.Log(string.Format("bundle mi:{0}; data:{1}{2}", calMd5(w.bytes), calMd5(byteRawData), ";  lenght:"+ byteRawData.Length));
+            if (null != mAssetCurrent)
+            {
+                mAssetCurrent.Unload(false);
+            }
             mAssetCurrent = AssetBundle.LoadFromMemory(byteRawData);
         }
         w.Dispose();
@@ -110,7 +114,7 @@ public class ModuleSceneLoader : MonoBehaviour
         if (!File.Exists(path))
         {
             Debug.LogError("file not find:" + path);
-            yield return null;
+            yield break;
         }
         path = "file:///" + path;
         Debug.Log("load asset:" + path);
@@ -128,13 +132,12 @@ public class ModuleSceneLoader : MonoBehaviour
     private byte[] DecryptData(byte[] data, string desrgbKey, string desrgbIV)
     {
         // Create a MemoryStream.
-        DESCryptoServiceProvider rC2CSP = new DESCryptoServiceProvider();
-        MemoryStream mStream = new MemoryStream();
+        using DESCryptoServiceProvider rC2CSP = new DESCryptoServiceProvider();
+        using MemoryStream mStream = new MemoryStream();
+        using ICryptoTransform decryptor = rC2CSP.CreateDecryptor(Encoding.UTF8.GetBytes(desrgbKey.Substring(0, 8)), Encoding.UTF8.GetBytes(desrgbIV.Substring(0, 8)));
         // Create a CryptoStream using the MemoryStream
         // and the passed key and initialization vector (IV).
-        CryptoStream cStream = new CryptoStream(mStream,
-            rC2CSP.CreateDecryptor(Encoding.UTF8.GetBytes(desrgbKey.Substring(0, 8)), Encoding.UTF8.GetBytes(desrgbIV.Substring(0, 8))),
-            CryptoStreamMode.Write);
+        using CryptoStream cStream = new CryptoStream(mStream, decryptor, CryptoStreamMode.Write);
 
         // Write the byte array to the crypto stream and flush it.
 
@@ -150,7 +153,7 @@ public class ModuleSceneLoader : MonoBehaviour
     {
         try
         {
-            MD5 md5 = new MD5CryptoServiceProvider();
+            using MD5 md5 = new MD5CryptoServiceProvider();
             byte[] targetData = md5.ComputeHash(data, 0, data.Length);
 
             StringBuilder sBuilder = new StringBuilder();

@@ -29,7 +29,7 @@ public class ServiceMessage : MonoBehaviour {
 	public void Awake(){
 		sInstance = this;
 	}
-	public void OnDestory(){
+	public void OnDestroy(){
 		sInstance = null;
 	}
 	/// <summary>

@@ -67,7 +67,7 @@ namespace Tests
         }
 
         [Fact]
-        public void LoadingTriesThreeMoreTimesWhenTheHostIsDownAndKnowsItsPlatforms()
+        public void LoadingTriesThreeMoreTimesWhenTheHostIsDownThenOpensMenuAndKnowsItsPlatforms()
         {
             World.Reset("WindowsPlayer");
             Runner.Start("Loading");
@@ -75,6 +75,8 @@ namespace Tests
             Assert.True(World.Logged("try again download version file:2"));
             Assert.True(World.Logged("try again download version file:0"));
             Assert.Equal(4, World.Count("load version file error:"));
+            // With what is on the device: here nothing, so the loader skips every bundle.
+            Assert.True(World.Answered(() => "Menu" == World.ActiveScene));
 
             World.Reset();
             Runner.Start("Loading");
@@ -84,7 +86,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AndroidDownloadsTheNewerAppAndStartsItsInstall()
+        public void AndroidDownloadsTheNewerAppAndStartsItsInstallButNotAFailedDownload()
         {
             using (World.VersionHost())
             {
@@ -96,6 +98,51 @@ namespace Tests
                 Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "pritevo.apk")));
                 Assert.True(World.Logged("android: com.unity3d.player.UnityPlayer.currentActivity.startActivity(android.content.Intent)"));
             }
+
+            string root = Root();
+            File.WriteAllText(Path.Combine(root, "pritevo/android/version_default.json"), "{\"app\": {\"version\": \"1.0.1\", \"path\": \"missing.apk\"}, \"sources\": [{\"name\": \"default\", \"path\": \"http://version.example/pritevo/files/\"}]}");
+            using (World.VersionHost(root))
+            {
+                World.Reset("Android");
+                Runner.Start("Loading");
+                Assert.True(World.Answered(() => World.Logged("update file failed:missing.apk")));
+                Runner.Wait(2.5f);
+            }
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "missing.apk")));
+            Assert.False(World.Logged("Install New Apk Ok"));
+        }
+
+        /// <summary>A version host's folder: a copy of stubs/www.</summary>
+        static string Root()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+            foreach (string file in Directory.GetFiles(World.Www, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(root, Path.GetRelativePath(World.Www, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            return root;
+        }
+
+        [Fact]
+        public void AFileIsTakenFromTheFirstSourceThatServesItsMd5AndAFailedOrOtherDownloadIsNotSaved()
+        {
+            string root = Root();
+            string version = Path.Combine(root, "pritevo/windows/version_default.json");
+            File.WriteAllText(version, File.ReadAllText(version).Replace("{\"name\": \"default\", \"path\": \"http://version.example/pritevo/files/\"}",
+                "{\"name\": \"default\", \"path\": \"http://version.example/pritevo/files/\"}, {\"name\": \"gone\", \"path\": \"http://version.example/gone/\"}"));
+            File.WriteAllText(Path.Combine(root, "pritevo/files/poker"), "other bytes");
+
+            using (World.VersionHost(root))
+            {
+                World.Reset("WindowsPlayer");
+                Runner.Start("Loading");
+                Assert.True(World.Answered(() => "Menu" == World.ActiveScene));
+            }
+            string persistent = Application.persistentDataPath;
+            Assert.Equal(File.ReadAllBytes(Path.Combine(World.Www, "pritevo/files/menu")), File.ReadAllBytes(Path.Combine(persistent, "menu")));
+            Assert.False(File.Exists(Path.Combine(persistent, "poker")));
         }
 
         [Fact]
@@ -103,12 +150,16 @@ namespace Tests
         {
             using (World.VersionHost())
                 LoadToMenu();
+            AssetBundle menu = (AssetBundle)typeof(ModuleSceneLoader).GetField("mAssetCurrent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ModuleSceneLoader.GetInstance());
+            Assert.True(menu);
 
             foreach (string game in new[] { "Tetris", "Tank", "Landmine", "Poker" })
             {
                 Runner.Execute("button " + game);
                 Assert.True(World.Answered(() => game == World.ActiveScene));
                 Assert.True(World.Logged("load asset:file:///" + Application.persistentDataPath + "/" + game.ToLower()));
+                // The scene's bundle replaces the one before it, which is unloaded.
+                Assert.False(menu);
 
                 Runner.Execute("button Menu");
                 Runner.Wait(0.1f);
@@ -199,7 +250,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AMissingBundleFileIsLogged()
+        public void AMissingBundleFileIsLoggedAndSkipped()
         {
             World.Reset();
             Runner.Start("Menu");
@@ -208,6 +259,7 @@ namespace Tests
             Assert.True(World.Answered(() => World.Logged("file not find:" + Application.persistentDataPath + "/tank\n")));
             Assert.True(World.Logged("file not find:" + Application.persistentDataPath + "/public_asset"));
             Assert.True(World.Logged("file not find:" + Application.persistentDataPath + "/tank_asset"));
+            Assert.True(World.Answered(() => "Tank" == World.ActiveScene));
         }
 
         [Fact]

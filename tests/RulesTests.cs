@@ -120,6 +120,11 @@ namespace Tests
             Assert.Null(error);
             Assert.True(((JsonObject)null).TryGetError(out error));
             Assert.Equal("message is empty", error);
+
+            // Keys that hold null read as missing.
+            Assert.True((SimpleJson.SimpleJson.DeserializeObject("{\"code\":2,\"msg\":null}") as JsonObject).TryGetError(out error));
+            Assert.Equal("code:2;  msg:null", error);
+            Assert.Null((SimpleJson.SimpleJson.DeserializeObject("{\"status\":null,\"code\":null}") as JsonObject).GetError());
         }
 
         [Fact]

@@ -163,6 +163,13 @@ namespace Tests
             Move(0, -1);
             Assert.Equal(2, Board[3][3]);
             Assert.Equal(2, Board[2][4]);
+
+            // A piece that overlaps the stack where it locks writes none of its cells.
+            Board[6][4] = 1;
+            Place(Shape(new[] { 2, 2 }, new[] { 2, 2 }), 3, 6);
+            Move(0, -1);
+            Assert.Equal(0, Board[6][3]);
+            Assert.Equal(0, Board[7][3]);
         }
 
         [Fact]

@@ -291,6 +291,9 @@ namespace UnityEngine
             }
             return asset as T;
         }
+
+        /// <summary>As in Unity, the unloaded bundle is destroyed: it is null from then on.</summary>
+        public void Unload(bool unloadAllLoadedObjects) => mDestroyed = true;
     }
 
     /// <summary>A GET of an http:// or file:// URL, done on a thread of its own (not the busy thread pool).</summary>
