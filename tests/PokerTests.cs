@@ -55,6 +55,10 @@ namespace Tests
             Assert.Single(Screen("-1.20)"));
             ClickCard(3);
             Assert.False(You.Pokers[3].bSelect);
+            // A touch at the same pixel selects it as the click does.
+            Runner.Execute("touch 138 90");
+            Assert.True(You.Pokers[1].bSelect);
+            Runner.Execute("touch 138 90");
 
             Runner.Execute("press Pass");
             ClickCard(3);
