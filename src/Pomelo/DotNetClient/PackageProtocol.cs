@@ -19,9 +19,9 @@ namespace Pomelo.DotNetClient
 		{
 			byte[] buf = new byte[HEADER_LENGTH];
 			buf[0] = Convert.ToByte(type);
-			buf[1] = (byte)0;
-			buf[2] = (byte)0;
-			buf[3] = (byte)0;
+			buf[1] = 0;
+			buf[2] = 0;
+			buf[3] = 0;
 			return buf;
 		}
 		
@@ -43,7 +43,7 @@ namespace Pomelo.DotNetClient
 			buf[index++] = Convert.ToByte(bodyLength&0xFF);
 			
 			for(; index < length; index++) {
-				buf[index] = body[index - 4];
+				buf[index] = body[index - HEADER_LENGTH];
 			}
 			
 			return buf;
@@ -60,8 +60,7 @@ namespace Pomelo.DotNetClient
 				body[i] = buf[i + HEADER_LENGTH];
 			}
 			
-			Package package = new Package(type, body);
-			return package;
+			return new Package(type, body);
 		}
 	}
 }
