@@ -116,11 +116,11 @@ namespace tank.pritevo.evdaza
                 percent = 1;
             }
 
-            Vector3 etc = Vector3.Lerp(transform.position, mPosition, percent);
+            Vector3 posNext = Vector3.Lerp(transform.position, mPosition, percent);
 
             // The step is the world-space target minus the local position, which only agree when
             // the parent sits at the origin.
-            Vector3 vector = etc - ((Vector3)this.transform.localPosition);
+            Vector3 vector = posNext - this.transform.localPosition;
             mTank.Move(new Vector2 { x = vector.x, y = vector.y });
         }
     }

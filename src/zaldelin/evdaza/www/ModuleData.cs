@@ -31,7 +31,7 @@ namespace zaldelin.evdaza.www
             }
 
             T t = default(T);
-            IFormatter formatter = (IFormatter)new BinaryFormatter();
+            IFormatter formatter = new BinaryFormatter();
             byte[] binValue = Convert.FromBase64String(stringValue);
             MemoryStream stream = new MemoryStream(binValue);
             t = (T)formatter.Deserialize(stream);
