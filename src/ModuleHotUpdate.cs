@@ -187,11 +187,11 @@ public class ModuleHotUpdate : MonoBehaviour
         }
 
         {
-            int stepSlib = mProgress;
-            while (stepSlib < 100)
+            int stepShown = mProgress;
+            while (stepShown < 100)
             {
-                stepSlib++;
-                ServiceMessage.GetInstance().Notify<int>("ui_progress_step", stepSlib);
+                stepShown++;
+                ServiceMessage.GetInstance().Notify<int>("ui_progress_step", stepShown);
                 yield return null;
             }
 
@@ -298,14 +298,14 @@ public class ModuleHotUpdate : MonoBehaviour
     IEnumerator DisplayProgress(WWW w, int progressDesc)
     {
         int step = 0;
-        int stepSlib = mProgress;
+        int stepShown = mProgress;
         while (!w.isDone)
         {
             step = (int)(w.progress * progressDesc);// as [0,1]
-            while (stepSlib < step)
+            while (stepShown < step)
             {
-                stepSlib++;
-                ServiceMessage.GetInstance().Notify<int>("ui_progress_step", stepSlib);
+                stepShown++;
+                ServiceMessage.GetInstance().Notify<int>("ui_progress_step", stepShown);
                 yield return null;
             }
             yield return null;
@@ -313,7 +313,7 @@ public class ModuleHotUpdate : MonoBehaviour
         yield return w;
         if (w.isDone)
         {
-            mProgress = stepSlib;
+            mProgress = stepShown;
         }
     }
 
@@ -430,11 +430,11 @@ public class ModuleHotUpdate : MonoBehaviour
         }
 
         {
-            int stepSlib = mProgress;
-            while (stepSlib < 100)
+            int stepShown = mProgress;
+            while (stepShown < 100)
             {
-                stepSlib++;
-                ServiceMessage.GetInstance().Notify<int>("ui_progress_step", stepSlib);
+                stepShown++;
+                ServiceMessage.GetInstance().Notify<int>("ui_progress_step", stepShown);
                 yield return null;
             }
 

@@ -132,9 +132,9 @@ public class ModuleSceneLoader : MonoBehaviour
     private byte[] DecryptData(byte[] data, string desrgbKey, string desrgbIV)
     {
         // Create a MemoryStream.
-        using DESCryptoServiceProvider rC2CSP = new DESCryptoServiceProvider();
+        using DESCryptoServiceProvider desCSP = new DESCryptoServiceProvider();
         using MemoryStream mStream = new MemoryStream();
-        using ICryptoTransform decryptor = rC2CSP.CreateDecryptor(Encoding.UTF8.GetBytes(desrgbKey.Substring(0, 8)), Encoding.UTF8.GetBytes(desrgbIV.Substring(0, 8)));
+        using ICryptoTransform decryptor = desCSP.CreateDecryptor(Encoding.UTF8.GetBytes(desrgbKey.Substring(0, 8)), Encoding.UTF8.GetBytes(desrgbIV.Substring(0, 8)));
         // Create a CryptoStream using the MemoryStream
         // and the passed key and initialization vector (IV).
         using CryptoStream cStream = new CryptoStream(mStream, decryptor, CryptoStreamMode.Write);
