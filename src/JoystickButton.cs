@@ -15,16 +15,16 @@ public class JoystickButton : MonoBehaviour {
             transform.localScale = scale;
         }
     }
-    bool mEdtorMode = false;
-    public bool EdtorMode
+    bool mEditorMode = false;
+    public bool EditorMode
     {
         get
         {
-            return mEdtorMode;
+            return mEditorMode;
         }
         set
         {
-            mEdtorMode = value;
+            mEditorMode = value;
         }
     }
 }

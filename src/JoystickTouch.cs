@@ -27,16 +27,16 @@ public class JoystickTouch : MonoBehaviour {
         }
     }
 
-    bool mEdtorMode = false;
-    public bool EdtorMode
+    bool mEditorMode = false;
+    public bool EditorMode
     {
         get
         {
-            return mEdtorMode;
+            return mEditorMode;
         }
         set
         {
-            mEdtorMode = value;
+            mEditorMode = value;
         }
     }
     public void OnValueChanged(Vector2 param)

@@ -8,13 +8,13 @@ using UnityEngine;
 
 public class ModuleHotUpdate : MonoBehaviour
 {
-    private Dictionary<string, string> mSouceMap = new Dictionary<string, string>();
+    private Dictionary<string, string> mSourceMap = new Dictionary<string, string>();
     public string mSceneName;
     private List<InfoFile> mFileMap = new List<InfoFile>();
 
     private int mProgress = 0;
     private string mVersion = "1.0.0";
-    private string mPackeageName = string.Empty;
+    private string mPackageName = string.Empty;
 
     private int mCountTry = 3;
 	// Use this for initialization
@@ -46,7 +46,7 @@ public class ModuleHotUpdate : MonoBehaviour
                     continue;
                 }
 
-                mSouceMap.Add(name, path);
+                mSourceMap.Add(name, path);
             }
         }
 
@@ -79,7 +79,7 @@ public class ModuleHotUpdate : MonoBehaviour
                 if (Application.platform == RuntimePlatform.Android
                     && "Assembly-CSharp.dll".ToLower() == infoFile.Name.ToLower())
                 {
-                    if (0 == mPackeageName.Length)
+                    if (0 == mPackageName.Length)
                     {
                         int start = Application.persistentDataPath.IndexOf("data/com");
                         if (0 > start)
@@ -97,12 +97,12 @@ public class ModuleHotUpdate : MonoBehaviour
                             }
                             else
                             {
-                                mPackeageName = Application.persistentDataPath.Substring(start + 5, end - (start + 5));
-                                Debug.Log(string.Format("package name:{0};  persistentDataPath:{1}", mPackeageName, Application.persistentDataPath));
+                                mPackageName = Application.persistentDataPath.Substring(start + 5, end - (start + 5));
+                                Debug.Log(string.Format("package name:{0};  persistentDataPath:{1}", mPackageName, Application.persistentDataPath));
                             }
                         }
                     }
-                    string fileParent = "/data/data/" + mPackeageName + "/files/";
+                    string fileParent = "/data/data/" + mPackageName + "/files/";
                     if (!Directory.Exists(fileParent))
                     {
                         Directory.CreateDirectory(fileParent);
@@ -163,7 +163,7 @@ public class ModuleHotUpdate : MonoBehaviour
     IEnumerator LoadFile()
     {
         {
-            foreach (var pair in mSouceMap)
+            foreach (var pair in mSourceMap)
             {
                 foreach (var file in mFileMap.ToArray())
                 {
@@ -369,7 +369,7 @@ public class ModuleHotUpdate : MonoBehaviour
                     continue;
                 }
 
-                mSouceMap.Add(name, path);
+                mSourceMap.Add(name, path);
             }
         }
 
@@ -400,7 +400,7 @@ public class ModuleHotUpdate : MonoBehaviour
         bool bSuccess = false;
         string pathLocal = Application.persistentDataPath + "/" + path;
         //update from server
-        foreach (var pair in mSouceMap)
+        foreach (var pair in mSourceMap)
         {
             Debug.Log(string.Format("download from path:{0}{1}", pair.Value, path));
             WWW w = new WWW(pair.Value + path);
@@ -511,15 +511,15 @@ public class ModuleHotUpdate : MonoBehaviour
             return false;
         }
         //2. 获取Activity中的Context  
-        AndroidJavaObject activiytObject = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
-        if (null == activiytObject)
+        AndroidJavaObject activityObject = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
+        if (null == activityObject)
         {
             Debug.LogError("get java class failed: currentActivity");
             return false;
         }
         //3. 要使用Activity中的方法要先获取Activity  
         //4. 获取首页的Activity，并调用之;  
-        string packageName = activiytObject.Call<string>("getPackageName");
+        string packageName = activityObject.Call<string>("getPackageName");
         if (null == packageName)
         {
             Debug.LogError("get java class failed: getPackageName");
@@ -528,7 +528,7 @@ public class ModuleHotUpdate : MonoBehaviour
         Debug.Log("getPackageName:" + packageName);
 
         //调用PackageManager，同时通过packageName和包中指定的类名获取包中指定的Activity，
-        AndroidJavaObject packageManager = activiytObject.Call<AndroidJavaObject>("getPackageManager");
+        AndroidJavaObject packageManager = activityObject.Call<AndroidJavaObject>("getPackageManager");
         if (null == packageManager)
         {
             Debug.LogError("get java class failed: getPackageManager");
@@ -542,7 +542,7 @@ public class ModuleHotUpdate : MonoBehaviour
         }
 
         //运行这个Intent  
-        activiytObject.Call("startActivity", intentObject);
+        activityObject.Call("startActivity", intentObject);
         return true;
     }
 }

@@ -7,7 +7,7 @@ using UnityEngine;
 public class ModuleUserControl : MonoBehaviour
 {
     /// <summary>
-    /// the direction lsat time
+    /// the direction last time
     /// </summary>
     protected int mDirectionLast;
     /// <summary>
@@ -69,7 +69,7 @@ public class ModuleUserControl : MonoBehaviour
         Debug.Log("direction:" + direction);
         // Codes are 0 none, 1 down, 2 right, 3 up, 4 left; 0 falls through the switch and sends
         // nothing but still counts toward the repeat run.
-        int direct = TransDirction(direction);
+        int direct = TransDirection(direction);
         // The count restarts at 0 on a direction change, so with mAccelerateCount 3 the fourth
         // identical swipe in a row is the first accelerated one.
         if (direct == mDirectionLast)
@@ -125,7 +125,7 @@ public class ModuleUserControl : MonoBehaviour
         }
     }
 
-    int TransDirction(Vector2 direction)
+    int TransDirection(Vector2 direction)
     {
         // Vectors under 0.0001 on both axes are treated as no swipe.
         if (0.0001f > Mathf.Abs(direction.x) && 0.0001f > Mathf.Abs(direction.y))

@@ -11,7 +11,7 @@ namespace tank.pritevo.evdaza
     public class JoystickButtonTank : MonoBehaviour,
     IPointerDownHandler, IPointerUpHandler, IPointerExitHandler
     {
-        private bool mEdtorMode = false;
+        private bool mEditorMode = false;
 
         [SerializeField]
         public UnityEvent mEventButtonDown = new UnityEvent();
@@ -33,10 +33,10 @@ namespace tank.pritevo.evdaza
             }
         }
 
-        public bool EdtorMode
+        public bool EditorMode
         {
-            get { return this.mEdtorMode; }
-            set { this.mEdtorMode = value; }
+            get { return this.mEditorMode; }
+            set { this.mEditorMode = value; }
         }
 
         public void OnClick()

@@ -36,12 +36,12 @@ namespace tank.pritevo.evdaza
             }
         }
 
-        private bool mEdtorMode= false;
+        private bool mEditorMode= false;
 
-        public bool EdtorMode
+        public bool EditorMode
         {
-            get { return this.mEdtorMode; }
-            set { this.mEdtorMode = value; }
+            get { return this.mEditorMode; }
+            set { this.mEditorMode = value; }
         }
 
         /// <summary>

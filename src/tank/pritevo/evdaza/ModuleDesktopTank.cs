@@ -136,10 +136,10 @@ namespace tank.pritevo.evdaza
             box.size = new Vector2(Mathf.Max(Mathf.Abs(posEnd.x-posStart.x),Mathf.Abs(posEnd.y-posStart.y)),0.2f);
 
             // 二维刚体
-            var rigbody2D = node.AddComponent<Rigidbody2D>();
+            var rigidbody2D = node.AddComponent<Rigidbody2D>();
             // Kinematic so the walls do not move when tanks hit them but still take part in
             // collisions.
-            rigbody2D.isKinematic = true;
+            rigidbody2D.isKinematic = true;
         }
     }
 }

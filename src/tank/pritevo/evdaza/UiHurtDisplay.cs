@@ -24,29 +24,29 @@ namespace tank.pritevo.evdaza
 
         void DisplayHurt(int hurt, Vector3 position)
         {
-            Text textDispaly = null; 
+            Text textDisplay = null; 
             if (0 < mPool.Count)
             {
                 // Takes the last pooled text, so removing it from the list costs no shifting.
-                textDispaly = mPool[mPool.Count - 1];
+                textDisplay = mPool[mPool.Count - 1];
                 mPool.RemoveAt(mPool.Count - 1);
             }
             else
             {
-                textDispaly = CreateText();
+                textDisplay = CreateText();
             }
 
-            textDispaly.text = string.Format("{0:D}", hurt );
-            textDispaly.transform.position = position;
-            textDispaly.gameObject.SetActive(true);
+            textDisplay.text = string.Format("{0:D}", hurt );
+            textDisplay.transform.position = position;
+            textDisplay.gameObject.SetActive(true);
 
-            Vector3 targetPos = textDispaly.gameObject.transform.position + new Vector3(0, 1, 0);
+            Vector3 targetPos = textDisplay.gameObject.transform.position + new Vector3(0, 1, 0);
             // The text goes back to the pool only when the tween finishes, so numbers on screen
             // are never reused.
-            textDispaly.gameObject.transform.DOMove(targetPos, 2.0f).OnComplete(() =>
+            textDisplay.gameObject.transform.DOMove(targetPos, 2.0f).OnComplete(() =>
             {
-                textDispaly.gameObject.SetActive(false);
-                mPool.Add(textDispaly);
+                textDisplay.gameObject.SetActive(false);
+                mPool.Add(textDisplay);
             });
         }
 
@@ -57,22 +57,22 @@ namespace tank.pritevo.evdaza
             obj.transform.position = Vector3.zero;
             obj.transform.localScale = Vector3.one;
             obj.SetActive(false);
-            Text textDispaly = obj.AddComponent<Text>();
-            textDispaly.text = string.Empty;
-            textDispaly.color = Color.green;
-            textDispaly.fontSize = 28;
-            textDispaly.alignment = TextAnchor.MiddleCenter;
+            Text textDisplay = obj.AddComponent<Text>();
+            textDisplay.text = string.Empty;
+            textDisplay.color = Color.green;
+            textDisplay.fontSize = 28;
+            textDisplay.alignment = TextAnchor.MiddleCenter;
             // Uses the first installed OS font; if none exists, the text has no font.
             string[] names = Font.GetOSInstalledFontNames();
             if(0 < names.Length)
             {
-                textDispaly.font = Font.CreateDynamicFontFromOSFont(names[0], textDispaly.fontSize);
+                textDisplay.font = Font.CreateDynamicFontFromOSFont(names[0], textDisplay.fontSize);
             }
             else
             {
                 Debug.LogError("找不到系统字体");
             }
-            return textDispaly;
+            return textDisplay;
         }
     }
 }
